@@ -1,0 +1,9 @@
+using System;
+
+namespace Altatia.Backend
+{
+    public interface IExceptionHandler
+    {
+        void Report(Exception exception);
+    }
+}

@@ -1,0 +1,11 @@
+namespace Altatia.Backend.Runnables
+{
+    interface ICancelableRunnable
+    {
+        bool IsCanceled { get; }
+
+        void Invoke();
+
+        void Cancel();
+    }
+}

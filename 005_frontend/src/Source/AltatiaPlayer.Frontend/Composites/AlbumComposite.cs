@@ -1,0 +1,181 @@
+using Altatia.Frontend.Renderers;
+using Altatia.Frontend.Selection;
+using Altatia.GUI;
+using Altatia.GUI.DragAndDrop;
+using Altatia.GUI.Extensions;
+using Altatia.GUI.Graphics;
+using Altatia.Model;
+using System;
+using Altatia.Frontend.Util;
+
+namespace Altatia.Frontend.Composites {
+	internal sealed class AlbumComposite : ISelectable, IDisposable {
+		
+		private static readonly IRenderer selectionRenderer = new SelectionRenderer();
+		private static readonly IRenderer defaultCoverRenderer = new DefaultCoverRenderer(0x6e6e6eff, 0xdfdfdfff);
+		private static readonly IRenderer overlayRenderer = new OverlayRenderer(0x333333ff, 0xeeeeeebf);
+		
+		private readonly IImage selection;
+		private readonly IPanel panel;
+		private readonly IPanel button;
+		private readonly IImage cover;
+		private readonly ILabel name;
+		private readonly ILabel aritist;
+		
+		private IImage overlay = null;
+
+		internal AlbumComposite(IContainerControl parent, Album album) {
+			selection = parent.CreateImage();
+			selection.Source = selectionRenderer;
+			selection.IsVisible = false;
+			
+			panel = parent.CreatePanel();
+			panel.MouseEntered += delegate {
+				panel.ModifierChanged += UpdateOverlay;
+			};
+			panel.MouseEntered += ShowOverlay;			
+			panel.MouseLeft += HideOverlay;	
+			panel.MouseLeft += delegate {
+				panel.ModifierChanged -= UpdateOverlay;
+			};		
+			panel.LeftClicked += delegate {
+				var handler = Select;
+				if (handler!= null) {
+					handler(panel.ModifierKey);
+				}
+			};
+			panel.DoubleClicked += delegate {
+				var handler = Perform;
+				if (handler!= null) {
+					handler();
+				}
+			};
+			panel.RightClicked += delegate {
+				var handler = ShowContextMenu;
+				if (handler != null) {
+					handler();
+				}
+			};
+			
+			button = panel.CreatePanel();
+			button.Width = 0x9c;
+			button.Height = 0x9c;
+			
+			cover = button.CreateImage();
+			cover.Width = 0x9c;
+			cover.Height = 0x9c;
+			cover.Source = album.Cover ?? defaultCoverRenderer;
+			
+			name = panel.CreateLabel();
+			name.Bold = true;
+			name.Text = album.Name;
+			name.MaximumWidth = 0x9c;
+			
+			aritist = panel.CreateLabel();
+			aritist.Color = 0x6e6e6eff;
+			aritist.Text = album.Artists.Combine();
+			aritist.MaximumWidth = 0x9c;
+		}
+		
+		public event Action<Altatia.GUI.Modifier> Select;
+		public event Action Perform;
+		public event Action ShowContextMenu;
+		public event Action<IDragObject> DragStarted {
+			add { panel.DragStarted += value; }
+			remove { panel.DragStarted -= value; }
+		}
+				
+		public bool IsSelected {
+			get { return selection.IsVisible; }
+			set {
+				unchecked {
+					selection.IsVisible = value;
+					name.Color = (uint) (value ? 0x375621ff : 0x333333ff);
+					aritist.Color = (uint) (value ? 0x375621ff : 0x6e6e6eff);			
+				}
+			}
+		}
+		
+		public void Dispose() {
+			selection.Dispose();
+			panel.Dispose();
+		}
+		
+		internal int Layout(int x, int y) {
+			button.Left = 0;
+			button.Top = 0;
+				
+			cover.Left = 0;
+			cover.Top = 0;
+			
+			if (overlay != null) {
+				overlay.Left = 0;
+				overlay.Top = 0;
+			}
+			
+			name.Left = 0;
+			name.Top = cover.Top + cover.Height + 8;
+			
+			aritist.Left = 0;
+			aritist.Top = name.Top + name.Height;
+		
+			panel.Left = x;
+			panel.Top = y;
+			panel.Width = 0x9c;
+			panel.Height = aritist.Top + aritist.Height;
+			
+			selection.Left = panel.Left - 10;
+			selection.Top = panel.Top - 6;
+			selection.Width = panel.Width + 20;
+			selection.Height = panel.Height + 12;
+			
+			return panel.Height;
+		}
+		
+		internal void Update(Album album) {
+			cover.Source = album.Cover ?? defaultCoverRenderer;
+			name.Text = album.Name;
+			aritist.Text = album.Artists.Combine();
+		}
+		
+		private void UpdateOverlay(Altatia.GUI.Modifier modifier) {
+			if (modifier == Altatia.GUI.Modifier.NONE ) {
+				ShowOverlay();
+			} else {
+				HideOverlay();
+			}
+		}
+		
+		private void ShowOverlay() {
+			if (overlay == null && panel.ModifierKey == Altatia.GUI.Modifier.NONE) {
+				button.LeftClicked += PerformIfPossible;
+				button.DoubleClicked += nothing;
+				overlay = button.CreateImage();
+				overlay.Source = overlayRenderer;
+				overlay.Left = cover.Left;
+				overlay.Top = cover.Top;
+				overlay.Width = cover.Width;
+				overlay.Height = cover.Height;			
+			}
+		}
+		
+		private void HideOverlay() {
+			if (overlay != null) {
+				button.LeftClicked -= PerformIfPossible;
+				button.DoubleClicked -= nothing;
+				overlay.Dispose();
+				overlay = null;
+			}
+		}
+		
+		private void PerformIfPossible() {
+			var handler = Perform;
+			if (handler!= null) {
+				handler();
+			}
+		}
+		
+		private static readonly Action nothing = delegate {};
+
+	}
+}

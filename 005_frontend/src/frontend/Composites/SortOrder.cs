@@ -1,0 +1,7 @@
+namespace Altatia.Frontend.Composites
+{
+    internal enum SortOrder
+    {
+        ASCENDING, DESCENDING, NONE
+    }
+}

@@ -1,0 +1,9 @@
+namespace Altatia.Frontend.ErrorReport
+{
+    internal interface IPage
+    {
+        void Layout();
+
+        void Dispose();
+    }
+}

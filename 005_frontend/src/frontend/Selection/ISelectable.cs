@@ -1,0 +1,14 @@
+using Altatia.GUI;
+using System;
+
+namespace Altatia.Frontend.Selection
+{
+    internal interface ISelectable
+    {
+        event Action<Modifier> Select;
+        event Action Perform;
+        event Action ShowContextMenu;
+
+        bool IsSelected { get; set; }
+    }
+}

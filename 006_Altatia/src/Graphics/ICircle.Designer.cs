@@ -1,0 +1,9 @@
+namespace Altatia.GUI.Graphics
+{
+	public interface ICircle
+	{
+
+		void Intersection(double radius);
+
+	}
+}

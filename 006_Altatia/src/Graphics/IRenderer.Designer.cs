@@ -1,0 +1,9 @@
+namespace Altatia.GUI.Graphics
+{
+	public interface IRenderer
+	{
+
+		void Render(IDrawing drawing);
+
+	}
+}

@@ -1,0 +1,28 @@
+using System;
+using System.Windows.Controls.Primitives;
+
+namespace Altatia.GUI.Events
+{
+	internal sealed class PopupClosedEventHandlerAdapter : AbstractEventHandlerAdapter<Popup, EventHandler, Action>
+	{
+		internal PopupClosedEventHandlerAdapter(Popup popup) : base(popup)
+		{
+			// intentionally left blank
+		}
+
+		protected override EventHandler Map(Action action)
+		{
+			return (sender, e) => action();
+		}
+
+		protected override void Add(Popup popup, EventHandler handler)
+		{
+			popup.Closed += handler;
+		}
+
+		protected override void Remove(Popup popup, EventHandler handler)
+		{
+			popup.Closed -= handler;
+		}
+	}
+}

@@ -1,0 +1,36 @@
+using System;
+using System.Windows.Controls;
+
+namespace Altatia.GUI.Events
+{
+	internal sealed class TabHiddenEventHandlerAdapter : AbstractEventHandlerAdapter<TabControl, SelectionChangedEventHandler, Action>
+	{
+		private readonly TabItem tabItem;
+
+		internal TabHiddenEventHandlerAdapter(TabControl tabControl, TabItem tabItem) : base(tabControl)
+		{
+			this.tabItem = tabItem;
+		}
+
+		protected override SelectionChangedEventHandler Map(Action action)
+		{
+			return (sender, e) =>
+			{
+				if (Element.SelectedItem != tabItem)
+				{
+					action();
+				}
+			};
+		}
+
+		protected override void Add(TabControl tabControl, SelectionChangedEventHandler handler)
+		{
+			tabControl.SelectionChanged += handler;
+		}
+
+		protected override void Remove(TabControl tabControl, SelectionChangedEventHandler handler)
+		{
+			tabControl.SelectionChanged -= handler;
+		}
+	}
+}

@@ -1,0 +1,4 @@
+namespace Altatia.Model
+{
+    public enum ResumeMode { Never, AudiobooksOnly, Always }
+}
