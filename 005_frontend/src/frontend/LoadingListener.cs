@@ -206,8 +206,8 @@ namespace Altatia.Frontend
 
 		private void UpdatePlayback()
 		{
-			var value = library.Settings.Resume == ResumeMode.ALWAYS ||
-				(library.Settings.Resume == ResumeMode.AUDIOBOOKS_ONLY &&
+			var value = library.Settings.Resume == ResumeMode.Always ||
+				(library.Settings.Resume == ResumeMode.AudiobooksOnly &&
 				library.Playback.CurrentFile != null && library.MusicCollection
 				.FindSong(library.Playback.CurrentFile) is Song song && IsAudiobook(song));
 

@@ -15,7 +15,7 @@ namespace Altatia.Model
             this.files = new List<string>(files);
             this.currentFile = currentFile;
             this.currentPosition = currentPosition;
-            this.store = true;
+            this.store = store;
         }
 
         public IReadOnlyList<string> Files

@@ -38,7 +38,7 @@ namespace Altatia.Commons.Collections
         /// <typeparam name="T">The type of the object</typeparam>
         /// <param name="enumerable">The coolection to be checked.</param>
         /// <returns>A <see cref="System.Boolean"/> result speciying whether the collection is empty.</returns>
-        public static bool IsEmpty<T>(IEnumerable<T> enumerable)
+        public static bool IsEmpty<T>(this IEnumerable<T> enumerable)
         {
             using (var enumerator = enumerable.GetEnumerator())
                 return !enumerator.MoveNext();
@@ -50,7 +50,7 @@ namespace Altatia.Commons.Collections
         /// <typeparam name="T">The type of the object</typeparam>
         /// <param name="enumerable">The coolection to be checked.</param>
         /// <returns>A <see cref="System.Boolean"/> result speciying whether the collection is a singleton.</returns>
-        public static bool IsSingleton<T>(IEnumerable<T> enumerable)
+        public static bool IsSingleton<T>(this IEnumerable<T> enumerable)
         {
             using (var enumerator = enumerable.GetEnumerator())
                 return enumerator.MoveNext() && !enumerator.MoveNext();
@@ -62,7 +62,7 @@ namespace Altatia.Commons.Collections
         /// <typeparam name="T">The type of the collection</typeparam>
         /// <param name="enumerable">The collection of which to retrieve the first element.</param>
         /// <returns>The first element, or the default value if the collection is empty.</returns>
-        public static T GetFirst<T>(IEnumerable<T> enumerable)
+        public static T GetFirst<T>(this IEnumerable<T> enumerable)
         {
             using (var enumerator = enumerable.GetEnumerator())
                 return enumerator.MoveNext() ? enumerator.Current : default(T);
@@ -74,7 +74,7 @@ namespace Altatia.Commons.Collections
         /// <typeparam name="T">The type of the collection</typeparam>
         /// <param name="enumerable">The collection of which to count the elements.</param>
         /// <returns>The number of elements in the collection.</returns>
-        public static int Count<T>(IEnumerable<T> enumerable)
+        public static int Count<T>(this IEnumerable<T> enumerable)
         {
             using (var enumerator = enumerable.GetEnumerator())
             {

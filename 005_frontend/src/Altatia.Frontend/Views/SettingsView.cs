@@ -164,7 +164,7 @@ namespace Altatia.Frontend.Views
 			this.resumeComboBox.Top = y + (this.resumeLabel.Height - this.resumeComboBox.Height) / 2;
 			this.resumeComboBox.Width = 420;
 
-			if (this.resumeComboBox.Value == ResumeMode.Audiobooks)
+			if (this.resumeComboBox.Value == ResumeMode.AudiobooksOnly)
 			{
 				this.resumeHintLabel.IsVisible = true;
 				this.resumeHintLabel.Left = this.resumeComboBox.Left;
@@ -286,7 +286,7 @@ namespace Altatia.Frontend.Views
 		private IDictionary<ResumeMode, string> LoadResumeModes() => new Dictionary<ResumeMode, string>
 		{
 			{ ResumeMode.Always, this.language["ResumeAlways"] },
-			{ ResumeMode.Audiobooks, this.language["ResumeAudiobooks"] },
+			{ ResumeMode.AudiobooksOnly, this.language["ResumeAudiobooks"] },
 			{ ResumeMode.Never, this.language["ResumeNever"] }
 		};
 
