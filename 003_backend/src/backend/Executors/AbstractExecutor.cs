@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using Altatia.Logging;
-using ICancelableRunnable = Altatia.Backend.Runnables.ICancelableRunnable;
 
 namespace Altatia.Backend.Executors
 {
@@ -11,10 +10,10 @@ namespace Altatia.Backend.Executors
     /// </summary>
     public abstract class AbstractExecutor
     {
-        private readonly Queue<ICancelableRunnable> queue;
+        private readonly Queue<Runnables.ICancelableRunnable> queue;
         private readonly IExceptionHandler handler;
         private readonly Thread thread;
-        private ICancelableRunnable running;
+        private Runnables.ICancelableRunnable running;
         private bool stopping;
 
         /// <summary>
@@ -24,7 +23,7 @@ namespace Altatia.Backend.Executors
         /// <param name="handler">Receives the exceptions of the runnables.</param>
         protected AbstractExecutor(string name, IExceptionHandler handler)
         {
-            this.queue = new Queue<ICancelableRunnable>();
+            this.queue = new Queue<Runnables.ICancelableRunnable>();
             this.handler = handler;
             this.thread = new Thread(Run) { Name = name, IsBackground = true };
             this.thread.Start();
@@ -33,7 +32,7 @@ namespace Altatia.Backend.Executors
         /// <summary>
         ///     Queues the runnable behind the ones scheduled before.
         /// </summary>
-        internal void Shedule(ICancelableRunnable runnable)
+        internal void Shedule(Runnables.ICancelableRunnable runnable)
         {
             lock (queue)
             {
@@ -49,7 +48,7 @@ namespace Altatia.Backend.Executors
         {
             lock (queue)
             {
-                foreach (ICancelableRunnable runnable in queue)
+                foreach (Runnables.ICancelableRunnable runnable in queue)
                     runnable.Cancel();
 
                 if (running != null)

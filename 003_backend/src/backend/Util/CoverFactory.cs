@@ -27,7 +27,7 @@ namespace Altatia.Backend.Util {
         }
 
         public static CoverData Load(string path) {
-            DateTime timestamp = File.GetLastWriteTimeUtc(path);
+            DateTime timestamp = System.IO.File.GetLastWriteTimeUtc(path);
             Image image = LoadImage(path);
             if (image == null) return null;
             Bitmap bitmap = image is Bitmap ? (Bitmap) image : new Bitmap(image);
