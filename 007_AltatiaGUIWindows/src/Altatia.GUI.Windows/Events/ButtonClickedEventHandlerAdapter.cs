@@ -4,6 +4,7 @@ using System.Windows.Controls;
 
 namespace Altatia.GUI.Events
 {
+	using Button = System.Windows.Controls.Button;
 	internal sealed class ButtonClickedEventHandlerAdapter : AbstractEventHandlerAdapter<Button, RoutedEventHandler, Action>
 	{
 		internal ButtonClickedEventHandlerAdapter(Button button) : base(button)

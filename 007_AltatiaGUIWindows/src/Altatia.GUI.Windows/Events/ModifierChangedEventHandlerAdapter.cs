@@ -4,6 +4,7 @@ using System.Windows.Input;
 
 namespace Altatia.GUI.Events
 {
+	using Window = System.Windows.Window;
 	internal sealed class ModifierChangedEventHandlerAdapter : AbstractEventHandlerAdapter<Window, KeyEventHandler, Action<Modifier>>
 	{
 		private Modifier modifier;

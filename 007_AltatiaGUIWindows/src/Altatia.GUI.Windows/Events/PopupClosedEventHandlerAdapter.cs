@@ -3,6 +3,7 @@ using System.Windows.Controls.Primitives;
 
 namespace Altatia.GUI.Events
 {
+	using Popup = System.Windows.Controls.Primitives.Popup;
 	internal sealed class PopupClosedEventHandlerAdapter : AbstractEventHandlerAdapter<Popup, EventHandler, Action>
 	{
 		internal PopupClosedEventHandlerAdapter(Popup popup) : base(popup)

@@ -3,6 +3,7 @@ using System.Windows.Controls;
 
 namespace Altatia.GUI.Events
 {
+	using TabControl = System.Windows.Controls.TabControl;
 	internal sealed class TabOpenedEventHandlerAdapter : AbstractEventHandlerAdapter<TabControl, SelectionChangedEventHandler, Action>
 	{
 		private readonly TabItem tabItem;

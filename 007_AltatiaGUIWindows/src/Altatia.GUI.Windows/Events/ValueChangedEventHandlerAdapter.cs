@@ -4,6 +4,7 @@ using System.Windows.Controls;
 
 namespace Altatia.GUI.Events
 {
+	using Slider = System.Windows.Controls.Slider;
 	internal sealed class ValueChangedEventHandlerAdapter : AbstractEventHandlerAdapter<Slider, RoutedPropertyChangedEventHandler<double>, Action<int>>
 	{
 		internal ValueChangedEventHandlerAdapter(Slider slider) : base(slider)

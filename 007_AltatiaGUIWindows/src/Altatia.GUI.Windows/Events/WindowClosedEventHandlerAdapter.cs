@@ -3,6 +3,7 @@ using System.Windows;
 
 namespace Altatia.GUI.Events
 {
+	using Window = System.Windows.Window;
 	internal sealed class WindowClosedEventHandlerAdapter : AbstractEventHandlerAdapter<Window, EventHandler, Action>
 	{
 		internal WindowClosedEventHandlerAdapter(Window window) : base(window)

@@ -4,6 +4,7 @@ using System.Windows;
 
 namespace Altatia.GUI.Events
 {
+	using Window = System.Windows.Window;
 	internal sealed class WindowClosingEventHandlerAdapter : AbstractEventHandlerAdapter<Window, CancelEventHandler, Action>
 	{
 		internal WindowClosingEventHandlerAdapter(Window window) : base(window)

@@ -3,6 +3,7 @@ using System.Windows.Controls;
 
 namespace Altatia.GUI.Events
 {
+	using TextBox = System.Windows.Controls.TextBox;
 	internal sealed class TextChangedEventHandlerAdapter : AbstractEventHandlerAdapter<TextBox, TextChangedEventHandler, Action>
 	{
 		internal TextChangedEventHandlerAdapter(TextBox textBox) : base(textBox)

@@ -12,7 +12,7 @@ namespace Altatia.GUI
     internal sealed class TextBox : AbstractText, ITextBox, IControl
     {
         private readonly IList<string> suggestions;
-        private Popup popup;
+        private System.Windows.Controls.Primitives.Popup popup;
         private ListBox listBox;
 
         internal TextBox(CustomDrawableCanvas parent) : base(parent)
@@ -67,7 +67,7 @@ namespace Altatia.GUI
                         this.listBox.FontFamily = this.Element.FontFamily;
                         this.listBox.ItemContainerStyle = style;
 
-                        this.popup = new Popup();
+                        this.popup = new System.Windows.Controls.Primitives.Popup();
                         this.popup.PlacementTarget = this.Element;
                         this.popup.Placement = PlacementMode.Bottom;
                         this.popup.PreviewMouseLeftButtonDown += this.OnMouseLeftButtonDownPopup;
@@ -191,7 +191,7 @@ namespace Altatia.GUI
 
         private void OnKeyDown(object sender, KeyEventArgs args)
         {
-            if (args.Key == Key.Up)
+            if (args.Key == System.Windows.Input.Key.Up)
             {
                 if (this.listBox.SelectedItem == null)
                 {
@@ -211,7 +211,7 @@ namespace Altatia.GUI
 
                 this.ShowSelectedSuggestion();
             }
-            else if (args.Key == Key.Down)
+            else if (args.Key == System.Windows.Input.Key.Down)
             {
                 if (this.listBox.SelectedItem == null)
                 {
@@ -231,13 +231,13 @@ namespace Altatia.GUI
 
                 this.ShowSelectedSuggestion();
             }
-            else if (args.Key == Key.Escape && this.popup.IsOpen)
+            else if (args.Key == System.Windows.Input.Key.Escape && this.popup.IsOpen)
             {
                 this.HideSuggestions();
 
                 args.Handled = true;
             }
-            else if (args.Key == Key.Return && this.popup.IsOpen)
+            else if (args.Key == System.Windows.Input.Key.Return && this.popup.IsOpen)
             {
                 if (this.listBox.SelectedItem != null)
                 {

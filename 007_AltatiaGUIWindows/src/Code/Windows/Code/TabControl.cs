@@ -27,7 +27,7 @@ namespace Altatia.GUI {
             private readonly TabOpenedEventHandlerAdapter tabOpened;
             private readonly TabHiddenEventHandlerAdapter tabHidden;
 
-            internal TabPanel (Window window, WPF.TabControl tabControl, IList<TabPanel> panels, string title) {
+            internal TabPanel (System.Windows.Window window, WPF.TabControl tabControl, IList<TabPanel> panels, string title) {
                 this.tabControl = tabControl;
                 this.panels = panels;
 

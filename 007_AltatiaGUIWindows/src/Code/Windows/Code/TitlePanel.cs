@@ -21,7 +21,7 @@ namespace Altatia.GUI {
         private const double BUTTON_HORIZONTAL = 18;
         private const double BUTTON_VERTICAL = 9;
 
-        private readonly Window window;
+        private readonly System.Windows.Window window;
         private readonly WindowChrome chrome;
         private readonly System.Windows.Controls.Image closeButton;
         private readonly System.Windows.Controls.Image maximizeButton;
@@ -193,17 +193,17 @@ namespace Altatia.GUI {
             this.chrome.CaptionHeight = this.Height;
             double distance = 46;
 
-            Canvas.SetTop(this.closeButton, 0);
-            Canvas.SetRight(this.closeButton, 0);
+            System.Windows.Controls.Canvas.SetTop(this.closeButton, 0);
+            System.Windows.Controls.Canvas.SetRight(this.closeButton, 0);
 
-            Canvas.SetTop(this.maximizeButton, 0);
-            Canvas.SetRight(this.maximizeButton, distance);
+            System.Windows.Controls.Canvas.SetTop(this.maximizeButton, 0);
+            System.Windows.Controls.Canvas.SetRight(this.maximizeButton, distance);
 
-            Canvas.SetTop(this.restoreButton, 0);
-            Canvas.SetRight(this.restoreButton, distance);
+            System.Windows.Controls.Canvas.SetTop(this.restoreButton, 0);
+            System.Windows.Controls.Canvas.SetRight(this.restoreButton, distance);
 
-            Canvas.SetTop(this.minimizeButton, 0);
-            Canvas.SetRight(this.minimizeButton, this.window.ResizeMode == ResizeMode.CanMinimize ? distance : 2 * distance);
+            System.Windows.Controls.Canvas.SetTop(this.minimizeButton, 0);
+            System.Windows.Controls.Canvas.SetRight(this.minimizeButton, this.window.ResizeMode == ResizeMode.CanMinimize ? distance : 2 * distance);
         }
 
         private void Clicked (object sender, MouseButtonEventArgs e) {

@@ -14,7 +14,7 @@ namespace Altatia.GUI {
 
     internal sealed class Preview : IPreview {
 
-        private readonly Window window;
+        private readonly System.Windows.Window window;
         private readonly CustomDrawableCanvas canvas;
 
         private readonly HwndSourceHook hook;
@@ -23,14 +23,14 @@ namespace Altatia.GUI {
 
         private readonly SizeChangedEventHandlerAdapter sizeChanged;
 
-        internal Preview(Window window, Action disposed) {
+        internal Preview(System.Windows.Window window, Action disposed) {
             this.window = window;
             this.disposed = disposed;
 
             canvas = new CustomDrawableCanvas(window);
             sizeChanged = new SizeChangedEventHandlerAdapter(canvas);
 
-            hook = window.ActivateCustomPreviewThumbnail(canvas, FireSizeChangedActions);
+            hook = Toolkit.ActivateCustomPreviewThumbnail(window, canvas, FireSizeChangedActions);
         }
 
         public event Action SizeChanged {
@@ -136,11 +136,11 @@ namespace Altatia.GUI {
         }
 
         public void Update() {
-            window.InvalidateCustomPreviewThumbnail();
+            Toolkit.InvalidateCustomPreviewThumbnail(window);
         }
 
         public void Dispose() {
-            window.DeactivateCustomPreviewThumbnail(hook);
+            Toolkit.DeactivateCustomPreviewThumbnail(window, hook);
             window.TaskbarItemInfo.ThumbButtonInfos.Clear();
             disposed();
         }
@@ -162,7 +162,7 @@ namespace Altatia.GUI {
 
         private object imageSource;
 
-        internal PreviewButton(Window window) {
+        internal PreviewButton(System.Windows.Window window) {
             button = new ThumbButtonInfo();
             window.TaskbarItemInfo.ThumbButtonInfos.Add(button);
 
