@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Diagnostics;
 using System.Net;
 using System.Reflection;
@@ -8,11 +9,11 @@ using Altatia.Model;
 
 namespace Altatia.Backend.Util {
     public static class Updates {
-        private const string URL = "https://updates.example/services/updates.php?version={0}&flavor={1}";
+        private static readonly string URL = ConfigurationManager.AppSettings["UpdateUrl"] ?? "https://updates.example/services/updates.php?version={0}&flavor={1}";
 
         public static string CurrentVersion {
             get {
-                string path = Assembly.GetEntryAssembly().Location;
+                string path = (Assembly.GetEntryAssembly() ?? typeof(Updates).Assembly).Location;
                 string version = FileVersionInfo.GetVersionInfo(path).ProductVersion;
                 return version;
             }

@@ -54,7 +54,7 @@ namespace Altatia.Frontend.ErrorReport
 
     internal sealed class SendingPage : IPage
     {
-        private const string URL = "https://errorreports.example/services/report-error.php";
+        private static readonly string URL = System.Configuration.ConfigurationManager.AppSettings["ErrorReportUrl"] ?? "https://errorreports.example/services/report-error.php";
         private const string PARAMETER_MAIL = "mail";
         private const string PARAMETER_NAME = "name";
         private const string PARAMETER_MESSAGE = "message";
