@@ -1,0 +1,60 @@
+using System;
+using System.Collections.Concurrent;
+using Altatia.Backend;
+using Altatia.Backend.Executors;
+using Altatia.Model;
+
+namespace Altatia.Tests.Updates
+{
+    /// <summary>
+    ///     Runs an <see cref="UpdateExecutor" /> in an application domain of its own, whose configuration file
+    ///     (appSettings, as Altatia.exe.config) points the update URL at a server of the test.
+    /// </summary>
+    public sealed class UpdateClient : MarshalByRefObject, IExceptionHandler
+    {
+        private readonly UpdateExecutor executor;
+        private readonly BlockingCollection<UpdateFile> updates = new BlockingCollection<UpdateFile>();
+        private Exception error;
+
+        public UpdateClient()
+        {
+            this.executor = new UpdateExecutor(this);
+            this.executor.LatestVersion += this.updates.Add;
+        }
+
+        public static UpdateClient Create(string configFile, out AppDomain domain)
+        {
+            domain = AppDomain.CreateDomain("Updates", null, new AppDomainSetup
+            {
+                ApplicationBase = AppDomain.CurrentDomain.BaseDirectory,
+                ConfigurationFile = configFile
+            });
+            return (UpdateClient)domain.CreateInstanceAndUnwrap(typeof(UpdateClient).Assembly.FullName, typeof(UpdateClient).FullName);
+        }
+
+        public void Report(Exception exception)
+        {
+            this.error = exception;
+        }
+
+        /// <summary>
+        ///     Calls <see cref="UpdateExecutor.CheckLatestVersion" /> and gives the first update reported within the time
+        ///     (version, size, path), or <c>null</c>.
+        /// </summary>
+        public Tuple<string, long, string> Check(Tuple<string, long, string> existing, bool downloading, int milliseconds)
+        {
+            this.executor.CheckLatestVersion(existing == null ? null : new UpdateFile(existing.Item1, existing.Item2, existing.Item3), downloading);
+            UpdateFile update;
+            bool reported = this.updates.TryTake(out update, milliseconds);
+            if (this.error != null)
+                throw new InvalidOperationException(this.error.ToString());
+
+            return reported ? Tuple.Create(update.Version, update.Size, update.Path) : null;
+        }
+
+        public void Shutdown()
+        {
+            this.executor.Shutdown();
+        }
+    }
+}
