@@ -149,11 +149,11 @@ namespace Altatia.Model
         {
             if (songs.TryGetValue(path, out Song song))
             {
+                if (song.Album != null)
+                    updatedAlbums.Add(song.Album);
                 song.Disc?.Remove(song, false);
                 songs.Remove(path);
                 deletedSongs.Add(song);
-                if (song.Album != null)
-                    updatedAlbums.Add(song.Album);
             }
         }
 
