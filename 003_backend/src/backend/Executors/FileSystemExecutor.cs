@@ -1,14 +1,15 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using Altatia.Backend.Runnables;
 using Altatia.Model;
 
 namespace Altatia.Backend.Executors
 {
     /// <summary>
-    ///     Executor for performing loading and I/O operations wit hmusic collection.
+    ///     Executor for performing loading and I/O operations wit hmusic collection and covers.
     /// </summary>
-    public sealed class MusicCollectionExecutor : AbstractExecutor
+    public sealed class FileSystemExecutor : AbstractExecutor
     {
         /// <summary>
         ///     List of songs which are updates but not written to file yet.
@@ -21,10 +22,11 @@ namespace Altatia.Backend.Executors
         private volatile bool isLoading;
 
         /// <summary>
-        ///     Creates new instance of <see cref="MusicCollectionExecutor" />.
+        ///     Creates new instance of <see cref="FileSystemExecutor" />.
         /// </summary>
-        public MusicCollectionExecutor()
-            : base("Audio Files IO")
+        /// <param name="handler">Receives the exceptions of the runnables.</param>
+        public FileSystemExecutor(IExceptionHandler handler)
+            : base("Audio Files IO", handler)
         {
             unwrittenChanges = new List<SongData>();
         }
@@ -32,7 +34,7 @@ namespace Altatia.Backend.Executors
         /// <summary>
         ///     Event which is invoked when loading is started.
         /// </summary>
-        public event Action Started;
+        public event Action StartedLoading;
 
         /// <summary>
         ///     Event which is invoked when loading is proceeking.
@@ -42,17 +44,22 @@ namespace Altatia.Backend.Executors
         /// <summary>
         ///     Event which is invoked when client should update something with known songs.
         /// </summary>
-        public event Action<ICollection<SongData>> Updated;
+        public event Action<ICollection<SongData>> SongUpdates;
 
         /// <summary>
         ///     Event which is invoked when client should delete song with specified local files.
         /// </summary>
-        public event Action<ICollection<string>> Deleted;
+        public event Action<ICollection<string>> DeletedSongs;
 
         /// <summary>
         ///     Event which is invoked when loading is finished. Invoked even in case of failure.
         /// </summary>
-        public event Action Finished;
+        public event Action FinishedLoading;
+
+        /// <summary>
+        ///     This event is invoked when cover is found.
+        /// </summary>
+        public event Action<Album, CoverData> CoverUpdate;
 
         /// <summary>
         ///     Checks if collection loading.
@@ -66,7 +73,7 @@ namespace Altatia.Backend.Executors
         ///     Loads music collection from specified absolute path.
         /// </summary>
         /// <param name="path">Path to load from.</param>
-        public void Load(string path)
+        public void LoadMusicCollection(string path)
         {
             Shedule(new MusicCollectionLoader(this, path));
         }
@@ -75,7 +82,7 @@ namespace Altatia.Backend.Executors
         ///     Updates music collection from specified absolute path aggregating with currently loaded collection.
         /// </summary>
         /// <param name="path">Path to load from.</param>
-        public void Update(string path, ICollection<SongData> existing)
+        public void RefreshMusicCollection(string path, ICollection<SongData> existing)
         {
             Shedule(new MusicCollectionUpdater(this, path, existing));
         }
@@ -87,6 +94,70 @@ namespace Altatia.Backend.Executors
         public void Save(ICollection<SongData> data)
         {
             Shedule(new MusicCollectionWriter(this, data));
+        }
+
+        /// <summary>
+        ///     Writes data to target file, keeping the previous file as backup.
+        /// </summary>
+        /// <param name="target">File to write.</param>
+        /// <param name="backup">Backup of the previous file.</param>
+        /// <param name="data">Data for writing.</param>
+        public void WriteData(string target, string backup, byte[] data)
+        {
+            Shedule(new FileWriter(target, backup, data));
+        }
+
+        /// <summary>
+        ///     Restores target file from its backup.
+        /// </summary>
+        /// <param name="target">File to restore.</param>
+        /// <param name="backup">Backup to restore from.</param>
+        internal void RestoreData(string target, string backup)
+        {
+            Shedule(new FileRestorer(target, backup));
+        }
+
+        /// <summary>
+        ///     Loads cover for specified album, aggregating with specified paths.
+        /// </summary>
+        /// <param name="album">Album to load cover.</param>
+        /// <param name="paths">List of absolute paths where to search.</param>
+        /// <param name="size">Size limit to search.</param>
+        public void LoadCover(Album album, IList<string> paths, int size)
+        {
+            Shedule(new CoverLoader(this, album, paths, size));
+        }
+
+        /// <summary>
+        ///     Updates cover for specified album.
+        /// </summary>
+        /// <param name="album">Album to update cover.</param>
+        /// <param name="paths">List of absolute paths where to search.</param>
+        /// <param name="size">Size limit to search.</param>
+        /// <param name="existingCover">Curent cover to replace.</param>
+        public void RefreshCover(Album album, IList<string> paths, int size, CoverData existingCover)
+        {
+            if (existingCover == null)
+            {
+                Shedule(new CoverLoader(this, album, paths, size));
+            }
+            else if (existingCover.Path != null)
+            {
+                Shedule(new CoverUpdater(this, album, paths, size, existingCover));
+            }
+        }
+
+        /// <summary>
+        ///     Replaces cover.
+        /// </summary>
+        /// <param name="album">Album to update cover.</param>
+        /// <param name="rootPath">Albums path.</param>
+        /// <param name="oldCover">Existing cover. Deleted after success.</param>
+        /// <param name="newCover">Source file.</param>
+        /// <param name="originalImage">Image of the source file in full size.</param>
+        public void ReplaceCover(Album album, string rootPath, CoverData oldCover, CoverData newCover, Bitmap originalImage)
+        {
+            Shedule(new CoverReplacer(this, album, rootPath, oldCover, newCover, originalImage));
         }
 
         /// <summary>
@@ -128,13 +199,13 @@ namespace Altatia.Backend.Executors
         }
 
         /// <summary>
-        ///     Fires <see cref="Started" /> event.
+        ///     Fires <see cref="StartedLoading" /> event.
         /// </summary>
         internal void FireStarted()
         {
             isLoading = true;
 
-            var anyListener = Started;
+            var anyListener = StartedLoading;
             if (anyListener != null)
             {
                 anyListener();
@@ -154,11 +225,11 @@ namespace Altatia.Backend.Executors
         }
 
         /// <summary>
-        ///     Fires <see cref="Updated" /> event.
+        ///     Fires <see cref="SongUpdates" /> event.
         /// </summary>
         internal void FireUpdated(ICollection<SongData> data)
         {
-            var anyListener = Updated;
+            var anyListener = SongUpdates;
             if (anyListener != null)
             {
                 anyListener(data);
@@ -166,12 +237,12 @@ namespace Altatia.Backend.Executors
         }
 
         /// <summary>
-        ///     Invokes <see cref="Deleted" /> event.
+        ///     Invokes <see cref="DeletedSongs" /> event.
         /// </summary>
         /// <param name="files">List of song local paths which are removed.</param>
         internal void FireDeleted(ICollection<string> files)
         {
-            Action<ICollection<string>> anyListener = Deleted;
+            Action<ICollection<string>> anyListener = DeletedSongs;
             if (anyListener != null)
             {
                 anyListener(files);
@@ -179,16 +250,28 @@ namespace Altatia.Backend.Executors
         }
 
         /// <summary>
-        ///     Fires <see cref="Finished" /> event.
+        ///     Fires <see cref="FinishedLoading" /> event.
         /// </summary>
         internal void FireFinished()
         {
             isLoading = false;
 
-            var anyListener = Finished;
+            var anyListener = FinishedLoading;
             if (anyListener != null)
             {
                 anyListener();
+            }
+        }
+
+        /// <summary>
+        ///     Invokes <see cref="CoverUpdate" /> event.
+        /// </summary>
+        internal void FireFoundCover(Album album, CoverData data)
+        {
+            var anyListener = CoverUpdate;
+            if (anyListener != null)
+            {
+                anyListener(album, data);
             }
         }
     }
