@@ -8,14 +8,14 @@ using TagLib;
 
 namespace Altatia.Backend.Util {
     public static class CoverFactory {
-        private static readonly Bitmap REFERENCE_BITMAP = new Bitmap(1, 1);
+        private static readonly Graphics REFERENCE_GRAPHICS = Graphics.FromImage(new Bitmap(1, 1));
 
         public static float DpiX {
-            get { return REFERENCE_BITMAP.HorizontalResolution; }
+            get { return REFERENCE_GRAPHICS.DpiX; }
         }
 
         public static float DpiY {
-            get { return REFERENCE_BITMAP.VerticalResolution; }
+            get { return REFERENCE_GRAPHICS.DpiY; }
         }
 
         public static bool IsAudioFile(string path) {
