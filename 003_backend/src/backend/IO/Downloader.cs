@@ -12,7 +12,7 @@ namespace Altatia.Backend.IO {
 
         public Downloader(Uri url) {
             this.url = url;
-            file = Path.GetTempFileName();
+            file = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             client = new WebClient();
             client.DownloadFileCompleted += Completed;
         }
@@ -32,6 +32,8 @@ namespace Altatia.Backend.IO {
         }
 
         private void Completed(object sender, AsyncCompletedEventArgs e) {
+            // a canceled or failed download leaves no file behind
+            if (e.Cancelled || e.Error != null) File.Delete(file);
             if (e.Cancelled) return;
             if (e.Error != null) {
                 Logger.Error("Failed to download \"{}\"", url);
