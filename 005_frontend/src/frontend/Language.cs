@@ -46,7 +46,7 @@ namespace Altatia.Frontend
 			get
 			{
 				var locales = new List<string>();
-				var languages = Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), "Languages");
+				var languages = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Languages");
 
 				foreach(var file in Directory.EnumerateFiles(languages, "*.ini", SearchOption.TopDirectoryOnly))
 				{
@@ -141,7 +141,7 @@ namespace Altatia.Frontend
 
 		private static bool Read(string locale)
 		{
-			var languages = Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), "Languages");
+			var languages = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Languages");
 			var file = Path.Combine(languages, locale + ".ini");
 
 			if(File.Exists(file))
