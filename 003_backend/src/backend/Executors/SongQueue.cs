@@ -126,6 +126,35 @@ namespace Altatia.Backend.Executors.Queue
         }
 
         /// <summary>
+        /// Resets the queue, inserts a list of song filenames into it and starts it at the given one.
+        /// </summary>
+        /// <remarks>
+        /// In order, the songs before the given one count as played; in shuffle mode the others follow in random order
+        /// unless the order is <see cref="Order.KEEP_ALL"/>.
+        /// </remarks>
+        /// <param name="files">List of song filenames.</param>
+        /// <param name="start">Index of the song to start with.</param>
+        /// <param name="order">Specifies what to do with any previously played song.</param>
+        public void Set(IList<string> files, int start, Order order)
+        {
+            List<string> ordered = new List<string>(files);
+
+            if (shuffle && order != Order.KEEP_ALL)
+            {
+                ordered.RemoveAt(start);
+                ordered.Insert(0, files[start]);
+                start = 0;
+            }
+
+            Set(ordered, order);
+
+            for (; start > 0; start--)
+            {
+                actual.Next();
+            }
+        }
+
+        /// <summary>
         /// Appends more song filenames to the queue.
         /// </summary>
         /// <param name="files">List of song filenames.</param>

@@ -1,0 +1,12 @@
+namespace Altatia.Player
+{
+    /// <summary>
+    /// Status eines <see cref="IPlayer"/>.
+    /// </summary>
+    public enum PlayerState
+    {
+        Stopped,
+        Playing,
+        Paused
+    }
+}
