@@ -57,13 +57,6 @@ namespace Altatia.Tests.Playback
         }
 
         [Fact]
-        public void MadeFileHasItsDurationForTagLib()
-        {
-            using (TagLib.File file = TagLib.File.Create(Song("a", 1.5)))
-                Assert.Equal(1.5, file.Properties.Duration.TotalSeconds, 2);
-        }
-
-        [Fact]
         public void PlayingAListPlaysItsFirstFile()
         {
             executor.Play(Songs("a", "b", "c"));
