@@ -48,7 +48,7 @@ namespace Altatia.Tests.Backend
             collection.FindAlbum("A").CoverData = new CoverData("/music/a/cover.png", DateTime.UtcNow, new Bitmap(7, 5), 96, 96);
             collection.FindAlbum("B").CoverData = new CoverData(null, DateTime.UtcNow, null, 96, 96);
             collection.AddPlaylist("Mix", new[] { collection.FindSong("/music/b/1.mp3"), collection.FindSong("/music/a/1.mp3") });
-            library.Playback = new Playback(new[] { "/music/a/2.mp3", "/music/b/1.mp3" }, "/music/b/1.mp3", TimeSpan.FromSeconds(33), true);
+            library.Playback = new Altatia.Model.Playback(new[] { "/music/a/2.mp3", "/music/b/1.mp3" }, "/music/b/1.mp3", TimeSpan.FromSeconds(33), true);
             return library;
         }
 
