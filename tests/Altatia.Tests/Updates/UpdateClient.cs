@@ -7,19 +7,19 @@ using Altatia.Model;
 namespace Altatia.Tests.Updates
 {
     /// <summary>
-    ///     Runs an <see cref="UpdateExecutor" /> in an application domain of its own, whose configuration file
+    ///     Runs the <see cref="BackendService" />'s <see cref="UpdateExecutor" /> in an application domain of its own, whose configuration file
     ///     (appSettings, as Altatia.exe.config) points the update URL at a server of the test.
     /// </summary>
     public sealed class UpdateClient : MarshalByRefObject, IExceptionHandler
     {
-        private readonly UpdateExecutor executor;
+        private readonly BackendService backend;
         private readonly BlockingCollection<UpdateFile> updates = new BlockingCollection<UpdateFile>();
         private Exception error;
 
         public UpdateClient()
         {
-            this.executor = new UpdateExecutor(this);
-            this.executor.LatestVersion += this.updates.Add;
+            this.backend = new BackendService(this);
+            this.backend.Updater.LatestVersion += this.updates.Add;
         }
 
         public static UpdateClient Create(string configFile, out AppDomain domain)
@@ -43,7 +43,7 @@ namespace Altatia.Tests.Updates
         /// </summary>
         public Tuple<string, long, string> Check(Tuple<string, long, string> existing, bool downloading, int milliseconds)
         {
-            this.executor.CheckLatestVersion(existing == null ? null : new UpdateFile(existing.Item1, existing.Item2, existing.Item3), downloading);
+            this.backend.Updater.CheckLatestVersion(existing == null ? null : new UpdateFile(existing.Item1, existing.Item2, existing.Item3), downloading);
             UpdateFile update;
             bool reported = this.updates.TryTake(out update, milliseconds);
             if (this.error != null)
@@ -54,7 +54,7 @@ namespace Altatia.Tests.Updates
 
         public void Shutdown()
         {
-            this.executor.Shutdown();
+            this.backend.Shutdown();
         }
     }
 }

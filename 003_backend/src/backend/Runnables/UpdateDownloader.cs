@@ -35,8 +35,8 @@ namespace Altatia.Backend.Runnables {
             UpdateFile update = downloading ? Download() : new UpdateFile(latest.Version, latest.Size ?? 0, null);
             if (update == null) return;
 
-            executor.FireLatestVersion(update);
             if (existing?.Path != null && existing.Path != update.Path) DeleteOldUpdate(existing.Path);
+            executor.FireLatestVersion(update);
         }
 
         private UpdateFile Download() {
