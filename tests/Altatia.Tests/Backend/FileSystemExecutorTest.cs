@@ -167,10 +167,12 @@ namespace Altatia.Tests.Backend
         public void CanceledLoadingFinishesWithoutSongsAndDropsQueuedLoading()
         {
             files.Mp3("1.mp3", "Title", "X", "Rock", "A", 1, 1);
-            executor.StartedLoading += executor.Abort;
+            var queued = new ManualResetEventSlim();
+            executor.StartedLoading += () => { queued.Wait(); executor.Abort(); };
 
             executor.LoadMusicCollection(files.Root);
             executor.LoadMusicCollection(files.Root);
+            queued.Set();
             Finish();
             executor.Shutdown();
 
