@@ -99,13 +99,17 @@ namespace Altatia.Frontend
 			if(library.MusicCollection != null)
 			{
 				library.MusicCollection.Added -= LoadCovers;
+				library.MusicCollection.PlaylistsChanged -= Dirty;
 				backend.AbortLoading();
 			}
 
 			var collection = library.ReplaceMusicCollection(path);
 
 			if(collection != null)
+			{
 				collection.Added += LoadCovers;
+				collection.PlaylistsChanged += Dirty;
+			}
 
 			return collection;
 		}

@@ -1,7 +1,5 @@
 using System;
-using Altatia.Backend.Crash;
 using Altatia.Commons;
-using Altatia.Commons.Properties;
 using Altatia.GUI;
 using Altatia.Logging;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Altatia.Backend;
 using Altatia.Backend.IO;
 using Altatia.Backend.Util;
-using Altatia.Commons.Functional;
 using Altatia.Frontend.Renderers;
 using Altatia.GUI;
 using Altatia.GUI.Graphics;
@@ -337,7 +336,7 @@ namespace Altatia.Frontend.Editor.Tabs {
 			Filter audioFilter = CreateFilter(this.Language["AudioFiles"], FileExtensions.AUDIO_EXTENSIONS);
 			Filter imageFilter = CreateFilter(this.Language["ImageFiles"], FileExtensions.IMAGE_EXTENSIONS);
 
-			String path = this.Window.SelectFile(null, this.album.CommonPath, PathType.EXISTING_FILES, allFilter, audioFilter, imageFilter);
+			String path = this.Window.SelectFile(null, this.album.CommonPath, 0, allFilter, audioFilter, imageFilter);
 			if (path != null) {
 				this.LoadCover(path);
 			}

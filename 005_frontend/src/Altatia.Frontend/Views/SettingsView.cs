@@ -5,7 +5,6 @@ using System.Globalization;
 using System.Reflection;
 
 using Altatia.Backend;
-using Altatia.Backend.Entities;
 using Altatia.GUI;
 using Altatia.Model;
 

@@ -58,7 +58,7 @@ namespace Altatia.Frontend.Composites
         private void ValidateDrag(IDropObject obj)
         {
             IsDragged = true;
-            obj.Effect = DropEffect.MOVE;
+            obj.Effect = DropEffect.Move;
         }
 
         private void DraggedLeft(IDropObject obj)

@@ -181,13 +181,13 @@ namespace Altatia.Frontend.Composites
 
         private void UpdatePlayIcon(Modifier modifier)
         {
-            if (modifier == Modifier.NONE) ShowPlayIcon();
+            if (modifier == Modifier.None) ShowPlayIcon();
             else HidePlayIcon();
         }
 
         private void ShowPlayIcon()
         {
-            if (panel.ModifierKey == Modifier.NONE && Perform != null)
+            if (panel.ModifierKey == Modifier.None && Perform != null)
             {
                 if (playIcon.Source != selectionPlayRenderer && playIcon.Source != standardPlayRenderer)
                 {

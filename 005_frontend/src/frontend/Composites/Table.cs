@@ -203,11 +203,11 @@ namespace Altatia.Frontend.Composites
 
         private void LeftClicked(int index, Modifier modifier)
         {
-            if (modifier == Modifier.CONTROL)
+            if (modifier == Modifier.Control)
             {
                 UpdateSelection(index, !selection[index]);
             }
-            else if (modifier == Modifier.SHIFT)
+            else if (modifier == Modifier.Shift)
             {
                 int start = Math.Min(lastClicked, index);
                 int end = Math.Max(lastClicked, index);

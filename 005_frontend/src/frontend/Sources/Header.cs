@@ -49,10 +49,10 @@ namespace Altatia.Frontend
         {
             language = new Language("Player");
 
-            Window.RegisterMediaAction(MediaKey.Play, TogglePlayButton);
+            Window.RegisterMediaAction(MediaKey.PlayPause, TogglePlayButton);
             Window.RegisterMediaAction(MediaKey.Stop, StopButton);
-            Window.RegisterMediaAction(MediaKey.Backwards, BackwardsButton);
-            Window.RegisterMediaAction(MediaKey.Forwards, ForwardsButton);
+            Window.RegisterMediaAction(MediaKey.Previous, BackwardsButton);
+            Window.RegisterMediaAction(MediaKey.Next, ForwardsButton);
 
             Panel.BackgroundColor = 0xCFCFCFFF;
             Panel.MouseMoved += (x, y) => { volumeToggleDisabled = false; };

@@ -6,10 +6,10 @@ namespace Altatia.GUI
 
 	public enum MediaKey
 	{
-		PLAY_PAUSE,
-		STOP,
-		PREVIOUS,
-		NEXT
+		PlayPause,
+		Stop,
+		Previous,
+		Next
 	}
 
 	public interface IWindow : IContainer

@@ -3,7 +3,6 @@ namespace Altatia.Frontend.Views {
   using Backend;
   using Commons.Collections;
   using Composites;
-  using Frontend.Properties;
   using GUI;
   using GUI.DragAndDrop;
   using Logging;
@@ -52,7 +51,7 @@ namespace Altatia.Frontend.Views {
       this.songsManager.SelectionRightClicked += () => this.ShowMenu(this.albumsManager.Selection, this.songsManager.Selection);
 
       this.Panel.KeyPressed += key => {
-        if (key == Key.ESCAPE) {
+        if (key == Key.Escape) {
           this.Application.Overlay = null;
         }
       };

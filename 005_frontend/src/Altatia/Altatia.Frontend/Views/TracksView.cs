@@ -3,7 +3,6 @@ namespace Altatia.Frontend.Views {
   using Backend;
   using Commons.Collections;
   using Composites;
-  using Frontend.Properties;
   using GUI;
   using GUI.DragAndDrop;
   using Logging;
@@ -75,6 +74,7 @@ namespace Altatia.Frontend.Views {
         this.artistHeader?.Dispose();
         this.albumHeader?.Dispose();
         this.durationHeader?.Dispose();
+        this.titleHeader = this.artistHeader = this.albumHeader = this.durationHeader = null;
 
         if (this.songsPanel != null) {
           this.songsPanel.Dispose();

@@ -2,7 +2,6 @@ using Altatia.Frontend.Renderers;
 using Altatia.Frontend.Selection;
 using Altatia.GUI;
 using Altatia.GUI.DragAndDrop;
-using Altatia.GUI.Extensions;
 using Altatia.GUI.Graphics;
 using Altatia.Model;
 using System;
@@ -64,7 +63,7 @@ namespace Altatia.Frontend.Composites {
 			cover = button.CreateImage();
 			cover.Width = 0x9c;
 			cover.Height = 0x9c;
-			cover.Source = album.Cover ?? defaultCoverRenderer;
+			cover.Source = (object) album.Cover ?? defaultCoverRenderer;
 			
 			name = panel.CreateLabel();
 			name.Bold = true;
@@ -73,7 +72,7 @@ namespace Altatia.Frontend.Composites {
 			
 			aritist = panel.CreateLabel();
 			aritist.Color = 0x6e6e6eff;
-			aritist.Text = album.Artists.Combine();
+			aritist.Text = Formatter.Combine(album.Artists);
 			aritist.MaximumWidth = 0x9c;
 		}
 		
@@ -133,13 +132,13 @@ namespace Altatia.Frontend.Composites {
 		}
 		
 		internal void Update(Album album) {
-			cover.Source = album.Cover ?? defaultCoverRenderer;
+			cover.Source = (object) album.Cover ?? defaultCoverRenderer;
 			name.Text = album.Name;
-			aritist.Text = album.Artists.Combine();
+			aritist.Text = Formatter.Combine(album.Artists);
 		}
 		
 		private void UpdateOverlay(Altatia.GUI.Modifier modifier) {
-			if (modifier == Altatia.GUI.Modifier.NONE ) {
+			if (modifier == Altatia.GUI.Modifier.None ) {
 				ShowOverlay();
 			} else {
 				HideOverlay();
@@ -147,7 +146,7 @@ namespace Altatia.Frontend.Composites {
 		}
 		
 		private void ShowOverlay() {
-			if (overlay == null && panel.ModifierKey == Altatia.GUI.Modifier.NONE) {
+			if (overlay == null && panel.ModifierKey == Altatia.GUI.Modifier.None) {
 				button.LeftClicked += PerformIfPossible;
 				button.DoubleClicked += nothing;
 				overlay = button.CreateImage();

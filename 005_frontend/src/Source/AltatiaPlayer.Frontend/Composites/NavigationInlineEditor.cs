@@ -1,6 +1,5 @@
 using Altatia.Frontend.Renderers;
 using Altatia.GUI;
-using Altatia.GUI.Extensions;
 using System;
 
 namespace Altatia.Frontend.Composites {
@@ -43,10 +42,10 @@ namespace Altatia.Frontend.Composites {
 		
 		private void KeyPressed(Key key) {
 			if (timeout == null || timeout <= DateTime.Now) {
-				if (key == Key.ENTER) {
+				if (key == Key.Enter) {
 					FireApplyText();
 					timeout = DateTime.Now.AddMilliseconds(KEY_PRESSED_MIN_DELAY);
-				} else if (key == Key.ESC) {
+				} else if (key == Key.Escape) {
 					var handler = RevertText;
 					if (handler != null) {
 						handler();

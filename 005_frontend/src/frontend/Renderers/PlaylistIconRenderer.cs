@@ -1,0 +1,23 @@
+using Altatia.GUI.Graphics;
+
+namespace Altatia.Frontend.Renderers {
+    /// <summary>
+    /// The icon of a playlist: lines of a list and a play mark.
+    /// </summary>
+    internal sealed class PlaylistIconRenderer : AbstractColorRenderer<PlaylistIconRenderer>, IRedyableRenderer {
+        public PlaylistIconRenderer(uint color) : base(color) { }
+
+        public IRedyableRenderer Redye(uint color) {
+            return new PlaylistIconRenderer(color);
+        }
+
+        public override void Render(IDrawing drawing) {
+            double w = drawing.Width, h = drawing.Height;
+            foreach (double y in new[] { 0.15, 0.4 }) {
+                drawing.CreatePath(color).Add(w * 0.1, h * y).Add(w * 0.9, h * y).Add(w * 0.9, h * (y + 0.1)).Add(w * 0.1, h * (y + 0.1));
+            }
+            drawing.CreatePath(color).Add(w * 0.1, h * 0.65).Add(w * 0.45, h * 0.65).Add(w * 0.45, h * 0.75).Add(w * 0.1, h * 0.75);
+            drawing.CreatePath(color).Add(w * 0.6, h * 0.6).Add(w * 0.9, h * 0.75).Add(w * 0.6, h * 0.9);
+        }
+    }
+}

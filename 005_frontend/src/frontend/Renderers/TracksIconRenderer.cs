@@ -1,0 +1,21 @@
+using Altatia.GUI.Graphics;
+
+namespace Altatia.Frontend.Renderers {
+    /// <summary>
+    /// The icon of the tracks: three lines of a list.
+    /// </summary>
+    internal sealed class TracksIconRenderer : AbstractColorRenderer<TracksIconRenderer>, IRedyableRenderer {
+        public TracksIconRenderer(uint color) : base(color) { }
+
+        public IRedyableRenderer Redye(uint color) {
+            return new TracksIconRenderer(color);
+        }
+
+        public override void Render(IDrawing drawing) {
+            double w = drawing.Width, h = drawing.Height;
+            foreach (double y in new[] { 0.15, 0.45, 0.75 }) {
+                drawing.CreatePath(color).Add(w * 0.1, h * y).Add(w * 0.9, h * y).Add(w * 0.9, h * (y + 0.1)).Add(w * 0.1, h * (y + 0.1));
+            }
+        }
+    }
+}
