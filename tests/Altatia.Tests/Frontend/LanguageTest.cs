@@ -7,6 +7,7 @@ namespace Altatia.Tests.Frontend
     /// <summary>
     /// The lookup rules of <see cref="Language"/> on the shipped Languages/en.ini.
     /// </summary>
+    [Collection("Language")]
     public class LanguageTest
     {
         public LanguageTest()
