@@ -7,8 +7,8 @@ using Altatia.Model;
 namespace Altatia.Tests.Updates
 {
     /// <summary>
-    ///     Runs the <see cref="BackendService" />'s <see cref="UpdateExecutor" /> in an application domain of its own, whose configuration file
-    ///     (appSettings, as Altatia.exe.config) points the update URL at a server of the test.
+    ///     Runs the <see cref="BackendService" />'s <see cref="UpdateExecutor" /> in a <see cref="ConfiguredDomain" /> whose
+    ///     appSettings point the update URL at a server of the test.
     /// </summary>
     public sealed class UpdateClient : MarshalByRefObject, IExceptionHandler
     {
@@ -20,16 +20,6 @@ namespace Altatia.Tests.Updates
         {
             this.backend = new BackendService(this);
             this.backend.Updater.LatestVersion += this.updates.Add;
-        }
-
-        public static UpdateClient Create(string configFile, out AppDomain domain)
-        {
-            domain = AppDomain.CreateDomain("Updates", null, new AppDomainSetup
-            {
-                ApplicationBase = AppDomain.CurrentDomain.BaseDirectory,
-                ConfigurationFile = configFile
-            });
-            return (UpdateClient)domain.CreateInstanceAndUnwrap(typeof(UpdateClient).Assembly.FullName, typeof(UpdateClient).FullName);
         }
 
         public void Report(Exception exception)

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using AltatiaServices;
@@ -20,7 +19,7 @@ namespace Altatia.Tests.Updates
         private readonly string folder = Path.Combine(Path.GetTempPath(), "altatia-updates-" + Guid.NewGuid().ToString("N"));
         private readonly string installers;
         private readonly string profileUpdates = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Profile", "Updates");
-        private readonly int port = FreePort();
+        private readonly int port = ConfiguredDomain.FreePort();
         private readonly ServiceHost services;
         private HttpListener fake;
         private int answered;
@@ -47,15 +46,6 @@ namespace Altatia.Tests.Updates
                 Directory.Delete(Path.GetDirectoryName(this.profileUpdates), true);
         }
 
-        private static int FreePort()
-        {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
         private static string Current
         {
             get { return Altatia.Backend.Util.Updates.CurrentVersion; }
@@ -79,17 +69,15 @@ namespace Altatia.Tests.Updates
         /// <summary>Starts the executor in a domain whose appSettings point the update URL at the port.</summary>
         private UpdateClient Connect(int port)
         {
-            string config = Path.Combine(this.folder, "Altatia.exe.config");
-            File.WriteAllText(config, "<configuration><appSettings><add key=\"UpdateUrl\" value=\"http://127.0.0.1:" + port
-                + "/updates?version={0}&amp;flavor={1}\" /></appSettings></configuration>");
-            this.client = UpdateClient.Create(config, out this.domain);
+            this.client = ConfiguredDomain.Create<UpdateClient>(this.folder, "UpdateUrl", "http://127.0.0.1:" + port
+                + "/updates?version={0}&flavor={1}", out this.domain);
             return this.client;
         }
 
         /// <summary>A server that answers every request with the given action; counts the answers.</summary>
         private int Fake(Action<HttpListenerContext> answer)
         {
-            int fakePort = FreePort();
+            int fakePort = ConfiguredDomain.FreePort();
             this.fake = new HttpListener();
             this.fake.Prefixes.Add("http://127.0.0.1:" + fakePort + "/");
             this.fake.Start();
