@@ -110,6 +110,20 @@ namespace Altatia.Tests.Backend
         }
 
         [Fact]
+        public void UpdateReportedWithoutDownloadIsKept()
+        {
+            var library = new Library();
+            library.Settings.Update = new UpdateFile("2.0", 42, null); // UpdateExecutor's report when not downloading
+
+            executor.WriteData(paths[0], paths[1], Storage.Save(library));
+            executor.Shutdown();
+            UpdateFile loaded = Storage.Load(executor, paths).Settings.Update;
+
+            Assert.Equal("2.0", loaded.Version);
+            Assert.Null(loaded.Path);
+        }
+
+        [Fact]
         public void UnreadableLibraryAndBackupGiveNewLibrary()
         {
             File.WriteAllBytes(paths[0], new byte[] { 1, 2, 3 });
