@@ -18,7 +18,7 @@ namespace Altatia.Model
         {
             this.volume = 0.5f;
             this.locale = null;
-            this.resume = ResumeMode.AudiobooksOnly;
+            this.resume = ResumeMode.Always;
             this.autoUpdating = true;
             this.update = null;
         }

@@ -124,6 +124,20 @@ namespace Altatia.Tests.Backend
         }
 
         [Fact]
+        public void PlaybackNotToBeStoredIsLeftOut()
+        {
+            var library = new Library();
+            library.Playback = new Altatia.Model.Playback(new[] { "/music/1.mp3" }, "/music/1.mp3", TimeSpan.FromSeconds(5), false);
+
+            executor.WriteData(paths[0], paths[1], Storage.Save(library));
+            executor.Shutdown();
+            var loaded = Storage.Load(executor, paths).Playback;
+
+            Assert.Empty(loaded.Files);
+            Assert.Null(loaded.CurrentFile);
+        }
+
+        [Fact]
         public void UnreadableLibraryAndBackupGiveNewLibrary()
         {
             File.WriteAllBytes(paths[0], new byte[] { 1, 2, 3 });

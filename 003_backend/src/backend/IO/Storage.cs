@@ -41,7 +41,7 @@ namespace Altatia.Backend.IO {
                     WriteString(writer, settings.Update.Path);
                 }
 
-                Playback playback = library.Playback;
+                Playback playback = library.Playback.Store ? library.Playback : new Playback(new string[0], null, TimeSpan.Zero, false);
                 WriteStrings(writer, playback.Files);
                 WriteString(writer, playback.CurrentFile);
                 writer.Write(playback.CurrentPosition.Ticks);
