@@ -38,6 +38,7 @@ namespace Altatia.Tests.Playback
                 lock (log)
                 {
                     positions.Add(position);
+                    log.Add("position " + position);
                     Monitor.PulseAll(log);
                 }
             };
@@ -162,8 +163,8 @@ namespace Altatia.Tests.Playback
             executor.Pause();
             executor.Restore(files, files[1], TimeSpan.FromSeconds(0.5));
 
-            Await("paused True", "song a b c", "enqueued a b c");
-            AwaitPosition(p => p == TimeSpan.FromSeconds(0.5));
+            // The header and the thumbnail learn the state and the position after the song they belong to.
+            Await("paused True", "song a b c", "enqueued a b c", "paused True", "position " + TimeSpan.FromSeconds(0.5));
             Thread.Sleep(200);
             lock (log)
                 Assert.Equal(TimeSpan.FromSeconds(0.5), positions.Last());

@@ -167,6 +167,14 @@ namespace Altatia.Backend.Executors
                 List<string> list = new List<string>(files);
                 queue.Set(list, Math.Max(0, list.IndexOf(currentFile)), Order.KEEP_ALL);
                 Start(true, position);
+
+                // The header and the thumbnail take the state and the position for the song they were told of.
+                Paused?.Invoke(paused);
+                TimeSpan? restored = player.Position;
+                if (restored != null)
+                {
+                    PositionChanged?.Invoke(restored.Value);
+                }
             }));
         }
 
