@@ -21,7 +21,7 @@ namespace Altatia.Tests.Frontend
         }
 
         /// <summary>Mocks whose properties keep what is set, as the toolkit's controls do.</summary>
-        private sealed class Controls : DefaultValueProvider
+        internal sealed class Controls : DefaultValueProvider
         {
             internal static T Create<T>()
             {
