@@ -110,6 +110,19 @@ namespace Altatia.Tests.Backend
         }
 
         [Fact]
+        public void UpdateReportedWithoutDownloadIsKept()
+        {
+            var library = new Library();
+            // what UpdateExecutor reports when automatic updates are off: the version, no file
+            library.Settings.Update = new UpdateFile("2.0", 42, null);
+
+            executor.WriteData(paths[0], paths[1], Storage.Save(library));
+            executor.Shutdown();
+
+            Assert.Equal("2.0", Storage.Load(executor, paths).Settings.Update.Version);
+        }
+
+        [Fact]
         public void UnreadableLibraryAndBackupGiveNewLibrary()
         {
             File.WriteAllBytes(paths[0], new byte[] { 1, 2, 3 });

@@ -38,7 +38,7 @@ namespace Altatia.Backend.IO {
                 if (settings.Update != null) {
                     writer.Write(settings.Update.Version);
                     writer.Write(settings.Update.Size);
-                    writer.Write(settings.Update.Path);
+                    WriteString(writer, settings.Update.Path);
                 }
 
                 Playback playback = library.Playback;
@@ -90,7 +90,7 @@ namespace Altatia.Backend.IO {
                     settings.Resume = (ResumeMode) reader.ReadInt32();
                     settings.AutoUpdating = reader.ReadBoolean();
                     if (reader.ReadBoolean()) {
-                        settings.Update = new UpdateFile(reader.ReadString(), reader.ReadInt64(), reader.ReadString());
+                        settings.Update = new UpdateFile(reader.ReadString(), reader.ReadInt64(), ReadString(reader));
                     }
 
                     library.Playback = new Playback(ReadStrings(reader), ReadString(reader),
