@@ -212,6 +212,7 @@ namespace Altatia.GUI
             else if (this.toolTipArea != null)
             {
                 this.Remove(this.toolTipArea);
+                this.toolTipArea = null;
             }
         }
     }
