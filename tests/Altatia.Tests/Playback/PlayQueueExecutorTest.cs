@@ -44,7 +44,7 @@ namespace Altatia.Tests.Playback
             };
         }
 
-        public void Report(Exception exception)
+        void IExceptionHandler.Report(Exception exception)
         {
             lock (exceptions)
                 exceptions.Add(exception);
