@@ -103,6 +103,20 @@ namespace Altatia.Tests.Frontend
         }
 
         [Fact]
+        public void PlaylistChangesAreSavedAfterAnImport()
+        {
+            string library = Path.Combine(profile, "library.db");
+            var backend = new BackendService(files);
+            var listener = new LoadingListener(profile, backend, action => action());
+
+            listener.ReplaceMusicCollection(music).AddPlaylist("Mix", new Song[0]);
+
+            WaitUntil(() => File.Exists(library));
+            backend.Shutdown();
+            Assert.Equal(new[] { "Mix" }, Storage.Load(backend.FileSystem, new[] { library }).MusicCollection.Playlists.Select(playlist => playlist.Name));
+        }
+
+        [Fact]
         public void ChangesOnDiskAreTakenInAtStart()
         {
             string kept = files.Mp3("Music/A/1.mp3", "One", "X", "Rock", "Album A", 1, 1);
