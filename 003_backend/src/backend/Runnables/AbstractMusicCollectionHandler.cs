@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Altatia.Backend.Executors;
+using Altatia.Backend.Util;
 using Altatia.Logging;
 using Altatia.Model;
 using TagLib;
@@ -56,6 +57,13 @@ namespace Altatia.Backend.Runnables {
             }
 
             return result;
+        }
+
+        protected void ReadAll(FileSystemBrowser browser) {
+            for (IList<string> files = browser.NextFileSet(); files != null; files = browser.NextFileSet()) {
+                if (!Read(files)) return;
+                Executor.FireProceeded((double) browser.ProcessedFiles / browser.TotalFiles);
+            }
         }
 
         protected bool Read(IList<string> files) {

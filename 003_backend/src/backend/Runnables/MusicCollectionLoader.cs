@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using Altatia.Backend.Executors;
 using Altatia.Backend.Util;
 
@@ -15,10 +14,7 @@ namespace Altatia.Backend.Runnables {
             try {
                 FileSystemBrowser browser = new FileSystemBrowser(path, FileExtensions.AUDIO_EXTENSIONS);
                 browser.Initialize(() => IsCanceled);
-                for (IList<string> files = browser.NextFileSet(); files != null; files = browser.NextFileSet()) {
-                    if (!Read(files)) return;
-                    Executor.FireProceeded((double) browser.ProcessedFiles / browser.TotalFiles);
-                }
+                ReadAll(browser);
             } finally {
                 Executor.FireFinished();
             }

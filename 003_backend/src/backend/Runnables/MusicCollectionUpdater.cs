@@ -31,10 +31,7 @@ namespace Altatia.Backend.Runnables {
 
                 FileSystemBrowser browser = new FileSystemBrowser(path, FileExtensions.AUDIO_EXTENSIONS);
                 browser.Initialize(unchanged, () => IsCanceled);
-                for (IList<string> files = browser.NextFileSet(); files != null; files = browser.NextFileSet()) {
-                    if (!Read(files)) return;
-                    Executor.FireProceeded((double) browser.ProcessedFiles / browser.TotalFiles);
-                }
+                ReadAll(browser);
             } finally {
                 Executor.FireFinished();
             }
