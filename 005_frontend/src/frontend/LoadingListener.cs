@@ -111,6 +111,7 @@ namespace Altatia.Frontend
 				collection.PlaylistsChanged += Dirty;
 			}
 
+			Dirty();
 			return collection;
 		}
 

@@ -283,7 +283,7 @@ namespace Altatia.Frontend
 			if (string.IsNullOrEmpty(text))
 			{
 				// delete
-				MusicCollection.DeletePlaylist(playlist);
+				MusicCollection?.DeletePlaylist(playlist);
 				if (playlistButtons.Remove(editor))
 				{
 					editor.Dispose();

@@ -53,7 +53,8 @@ namespace Altatia.Tests.Frontend
                 new SongData(path, null, DateTime.UtcNow, TimeSpan.Zero, null, null, "Song " + i, new[] { "X" }, new[] { "Rock" }, "Album A", 1, i + 1)).ToList());
             File.WriteAllBytes(Path.Combine(profile, "library.db"), Storage.Save(saved));
             var backend = new BackendService(files);
-            var listener = new LoadingListener(profile, backend, action => action());
+            var windowThread = new object();
+            var listener = new LoadingListener(profile, backend, action => { lock (windowThread) action(); });
             MusicCollection collection = listener.MusicCollection;
 
             var window = ApplicationTest.Controls.Create<IWindow>();
@@ -68,7 +69,8 @@ namespace Altatia.Tests.Frontend
             albumText.Text = "Album B";
             Mock.Get(albumText).Raise(text => text.TextChanged += null);
             Mock.Get(Created<IButton>(albumTab, "CreateButton", 0)).Raise(button => button.Clicked += null);
-            Mock.Get(Created<IButton>(editor.Window, "CreateButton", 0)).Raise(button => button.Clicked += null);
+            lock (windowThread) // as on the window's thread, the backend's events wait until the editor has saved
+                Mock.Get(Created<IButton>(editor.Window, "CreateButton", 0)).Raise(button => button.Clicked += null);
             backend.Shutdown();
 
             Assert.Null(collection.FindAlbum("Album A"));

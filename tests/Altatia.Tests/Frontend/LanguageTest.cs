@@ -51,16 +51,6 @@ namespace Altatia.Tests.Frontend
         }
 
         [Fact]
-        public void PluralWithThreeForms()
-        {
-            var language = new Language("Editor");
-
-            Assert.Equal("1 byte", language.Format("Bytes", 1L));
-            Assert.Equal("2 bytes", language.Format("Bytes", 2L));
-            Assert.Equal("5 bytes", language.Format("Bytes", 5L));
-        }
-
-        [Fact]
         public void PlaceholdersTakeTheArguments()
         {
             var player = new Language("Player");

@@ -103,6 +103,27 @@ namespace Altatia.Tests.Frontend
         }
 
         [Fact]
+        public void UnsetMusicFolderStaysUnsetAtTheNextStart()
+        {
+            files.Mp3("Music/A/1.mp3", "One", "X", "Rock", "Album A", 1, 1);
+            string library = Path.Combine(profile, "library.db");
+            var backend = new BackendService(files);
+            var first = new LoadingListener(profile, backend, action => action());
+            first.ReplaceMusicCollection(music);
+            backend.FileSystem.LoadMusicCollection(music);
+            WaitUntil(() => Storage.Load(backend.FileSystem, new[] { library }).MusicCollection?.FindAlbum("Album A") != null);
+
+            first.ReplaceMusicCollection(null);
+            WaitUntil(() => Storage.Load(backend.FileSystem, new[] { library }).MusicCollection == null);
+            backend.Shutdown();
+            var again = new BackendService(files);
+            var next = new LoadingListener(profile, again, action => action());
+            again.Shutdown();
+
+            Assert.Null(next.MusicCollection);
+        }
+
+        [Fact]
         public void PlaylistChangesAreSavedAfterAnImport()
         {
             string library = Path.Combine(profile, "library.db");
