@@ -16,6 +16,10 @@ namespace Altatia.Frontend.Renderers {
 
         public abstract void Render(IDrawing drawing);
 
+        protected static void PaintRectangle(IDrawing drawing, uint fill, double x, double y, double width, double height) {
+            drawing.CreatePath(fill).Add(x, y).Add(x + width, y).Add(x + width, y + height).Add(x, y + height);
+        }
+
         public bool Equals(T obj) {
             return obj != null && obj.color == color && obj.background == background;
         }

@@ -9,7 +9,7 @@ namespace Altatia.Frontend.Renderers {
 
         public override void Render(IDrawing drawing) {
             double w = drawing.Width, h = drawing.Height, size = System.Math.Min(w, h);
-            drawing.CreatePath(background).Add(0, 0).Add(w, 0).Add(w, h).Add(0, h);
+            PaintRectangle(drawing, background, 0, 0, w, h);
             drawing.CreateCircle(w / 2, h / 2, size * 0.3, color).Intersection(size * 0.08);
         }
     }

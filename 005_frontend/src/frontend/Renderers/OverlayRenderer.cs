@@ -9,7 +9,7 @@ namespace Altatia.Frontend.Renderers {
 
         public override void Render(IDrawing drawing) {
             double w = drawing.Width, h = drawing.Height;
-            drawing.CreatePath(background).Add(0, 0).Add(w, 0).Add(w, h).Add(0, h);
+            PaintRectangle(drawing, background, 0, 0, w, h);
             drawing.CreatePath(color).Add(w * 0.4, h * 0.35).Add(w * 0.65, h * 0.5).Add(w * 0.4, h * 0.65);
         }
     }

@@ -10,7 +10,7 @@ namespace Altatia.Frontend.Renderers {
         public override void Render(IDrawing drawing) {
             double w = drawing.Width, h = drawing.Height;
             foreach (double x in new[] { 0.2, 0.6 }) {
-                drawing.CreatePath(color).Add(w * x, h * 0.1).Add(w * (x + 0.2), h * 0.1).Add(w * (x + 0.2), h * 0.9).Add(w * x, h * 0.9);
+                PaintRectangle(drawing, color, w * x, h * 0.1, w * 0.2, h * 0.8);
             }
         }
     }

@@ -16,7 +16,7 @@ namespace Altatia.Frontend.Renderers {
             double[] tops = { 0.5, 0.15, 0.35, 0.25 };
             for (int i = 0; i < tops.Length; i++) {
                 double x = w * (0.1 + i * 0.22);
-                drawing.CreatePath(color).Add(x, h * tops[i]).Add(x + w * 0.14, h * tops[i]).Add(x + w * 0.14, h * 0.9).Add(x, h * 0.9);
+                PaintRectangle(drawing, color, x, h * tops[i], w * 0.14, h * (0.9 - tops[i]));
             }
         }
     }

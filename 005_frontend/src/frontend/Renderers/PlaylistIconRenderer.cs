@@ -14,9 +14,9 @@ namespace Altatia.Frontend.Renderers {
         public override void Render(IDrawing drawing) {
             double w = drawing.Width, h = drawing.Height;
             foreach (double y in new[] { 0.15, 0.4 }) {
-                drawing.CreatePath(color).Add(w * 0.1, h * y).Add(w * 0.9, h * y).Add(w * 0.9, h * (y + 0.1)).Add(w * 0.1, h * (y + 0.1));
+                PaintRectangle(drawing, color, w * 0.1, h * y, w * 0.8, h * 0.1);
             }
-            drawing.CreatePath(color).Add(w * 0.1, h * 0.65).Add(w * 0.45, h * 0.65).Add(w * 0.45, h * 0.75).Add(w * 0.1, h * 0.75);
+            PaintRectangle(drawing, color, w * 0.1, h * 0.65, w * 0.35, h * 0.1);
             drawing.CreatePath(color).Add(w * 0.6, h * 0.6).Add(w * 0.9, h * 0.75).Add(w * 0.6, h * 0.9);
         }
     }

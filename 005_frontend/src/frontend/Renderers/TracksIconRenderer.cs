@@ -14,7 +14,7 @@ namespace Altatia.Frontend.Renderers {
         public override void Render(IDrawing drawing) {
             double w = drawing.Width, h = drawing.Height;
             foreach (double y in new[] { 0.15, 0.45, 0.75 }) {
-                drawing.CreatePath(color).Add(w * 0.1, h * y).Add(w * 0.9, h * y).Add(w * 0.9, h * (y + 0.1)).Add(w * 0.1, h * (y + 0.1));
+                PaintRectangle(drawing, color, w * 0.1, h * y, w * 0.8, h * 0.1);
             }
         }
     }
