@@ -43,6 +43,12 @@ namespace Altatia.Tests.Frontend
             return path;
         }
 
+        /// <summary>The collection in the library file as it is now.</summary>
+        private MusicCollection SavedCollection(BackendService backend)
+        {
+            return Storage.Load(backend.FileSystem, new[] { Path.Combine(profile, "library.db") }).MusicCollection;
+        }
+
         private static void WaitUntil(Func<bool> condition)
         {
             var watch = Stopwatch.StartNew();
@@ -81,14 +87,13 @@ namespace Altatia.Tests.Frontend
         {
             files.Mp3("Music/A/1.mp3", "One", "X", "Rock", "Album A", 1, 1);
             Cover("A/front.png", 40, 30);
-            string library = Path.Combine(profile, "library.db");
             var backend = new BackendService(files);
             var first = new LoadingListener(profile, backend, action => action());
             first.ReplaceMusicCollection(music);
             backend.FileSystem.LoadMusicCollection(music);
             first.Settings.Volume = 0.2f;
 
-            WaitUntil(() => Storage.Load(backend.FileSystem, new[] { library }).MusicCollection?.FindAlbum("Album A")?.CoverData != null);
+            WaitUntil(() => SavedCollection(backend)?.FindAlbum("Album A")?.CoverData != null);
             backend.Shutdown();
             var again = new BackendService(files);
             var next = new LoadingListener(profile, again, action => action());
@@ -106,15 +111,14 @@ namespace Altatia.Tests.Frontend
         public void UnsetMusicFolderStaysUnsetAtTheNextStart()
         {
             files.Mp3("Music/A/1.mp3", "One", "X", "Rock", "Album A", 1, 1);
-            string library = Path.Combine(profile, "library.db");
             var backend = new BackendService(files);
             var first = new LoadingListener(profile, backend, action => action());
             first.ReplaceMusicCollection(music);
             backend.FileSystem.LoadMusicCollection(music);
-            WaitUntil(() => Storage.Load(backend.FileSystem, new[] { library }).MusicCollection?.FindAlbum("Album A") != null);
+            WaitUntil(() => SavedCollection(backend)?.FindAlbum("Album A") != null);
 
             first.ReplaceMusicCollection(null);
-            WaitUntil(() => Storage.Load(backend.FileSystem, new[] { library }).MusicCollection == null);
+            WaitUntil(() => SavedCollection(backend) == null);
             backend.Shutdown();
             var again = new BackendService(files);
             var next = new LoadingListener(profile, again, action => action());
@@ -134,7 +138,7 @@ namespace Altatia.Tests.Frontend
 
             WaitUntil(() => File.Exists(library));
             backend.Shutdown();
-            Assert.Equal(new[] { "Mix" }, Storage.Load(backend.FileSystem, new[] { library }).MusicCollection.Playlists.Select(playlist => playlist.Name));
+            Assert.Equal(new[] { "Mix" }, SavedCollection(backend).Playlists.Select(playlist => playlist.Name));
         }
 
         [Fact]
@@ -148,7 +152,7 @@ namespace Altatia.Tests.Frontend
             var first = new LoadingListener(profile, backend, action => action());
             first.ReplaceMusicCollection(music);
             backend.FileSystem.LoadMusicCollection(music);
-            WaitUntil(() => Storage.Load(backend.FileSystem, new[] { Path.Combine(profile, "library.db") }).MusicCollection?.FindAlbum("Album A")?.CoverData != null);
+            WaitUntil(() => SavedCollection(backend)?.FindAlbum("Album A")?.CoverData != null);
             backend.Shutdown();
 
             TestFiles.Tag(changed, "Two again", "X", "Rock", "Album A", 1, 2);
