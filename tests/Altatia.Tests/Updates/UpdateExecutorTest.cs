@@ -182,7 +182,7 @@ namespace Altatia.Tests.Updates
             UpdateClient updates = this.Connect(this.Fake(context => Answer(context.Response, "<update><version>9.9</update>")));
 
             Assert.Null(updates.Check(null, true, QUIET));
-            Assert.Equal(1, this.answered);
+            Assert.True(SpinWait.SpinUntil(() => this.answered == 1, REPORTED));
         }
 
         [Fact]
