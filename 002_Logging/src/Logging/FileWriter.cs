@@ -97,18 +97,21 @@ namespace Altatia.Logging
 
         void Write(FileStream stream)
         {
-            string text = ReceiveText();
-            if (text != null && text.Length > 0)
+            lock (stream)
             {
-                byte[] data = Encoding.UTF8.GetBytes(text);
-                try
+                string text = ReceiveText();
+                if (text != null && text.Length > 0 && stream.CanWrite)
                 {
-                    stream.Write(data, 0, data.Length);
-                    stream.Flush();
-                }
-                catch (IOException exception)
-                {
-                    Logger.Error(exception);
+                    byte[] data = Encoding.UTF8.GetBytes(text);
+                    try
+                    {
+                        stream.Write(data, 0, data.Length);
+                        stream.Flush();
+                    }
+                    catch (IOException exception)
+                    {
+                        Logger.Error(exception);
+                    }
                 }
             }
         }
@@ -130,13 +133,16 @@ namespace Altatia.Logging
 
         void Close(FileStream stream)
         {
-            try
+            lock (stream)
             {
-                Write(stream);
-            }
-            finally
-            {
-                stream.Dispose();
+                try
+                {
+                    Write(stream);
+                }
+                finally
+                {
+                    stream.Dispose();
+                }
             }
         }
     }
