@@ -173,7 +173,7 @@ namespace Altatia.Model
                 foreach (KeyValuePair<string, int> kvp in counts)
                     if (kvp.Value >= total / 2)
                         target.Add(kvp.Key);
-                target.Sort((a, b) => counts[a].CompareTo(counts[b]));
+                target.Sort((a, b) => counts[b].CompareTo(counts[a]));
             }
         }
 

@@ -67,6 +67,8 @@ namespace Altatia.Model
         internal void Remove(Song song, bool keepAlbum)
         {
             songs.Remove(song);
+            if (songs.Count > 0)
+                UpdateCommonPath();
             if (songs.Count == 0 && keepAlbum == false)
             {
                 album.Remove(this);
