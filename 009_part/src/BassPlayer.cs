@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using Un4seen.Bass;
 
@@ -152,6 +153,7 @@ namespace Altatia.Player
             }
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public bool Load(string path)
         {
             Stop();
@@ -203,6 +205,7 @@ namespace Altatia.Player
             }
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public void Stop()
         {
             if (stream != 0)
@@ -270,8 +273,14 @@ namespace Altatia.Player
             }
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         private void FileFinished(int handle, int channel, int data, nint user)
         {
+            if (channel != stream)
+            {
+                return;
+            }
+
             Stop();
             Finished?.Invoke();
         }
