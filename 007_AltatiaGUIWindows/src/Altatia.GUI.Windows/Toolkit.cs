@@ -40,6 +40,8 @@ namespace Altatia.GUI
         private static extern bool RegisterShellHookWindow(IntPtr hwnd);
         [DllImport("user32.dll")]
         private static extern bool DeregisterShellHookWindow(IntPtr hwnd);
+        [DllImport("user32.dll", CharSet = CharSet.Unicode)]
+        private static extern int RegisterWindowMessage(string name);
         [DllImport("user32.dll")]
         private static extern bool GetCursorPos(ref Win32Point pt);
         [DllImport("user32.dll")]
@@ -48,6 +50,8 @@ namespace Altatia.GUI
         private static extern int SetWindowLong(IntPtr hWnd, int index, uint flags);
         [DllImport("gdi32.dll")]
         private static extern bool DeleteObject(IntPtr handle);
+
+        internal static readonly int WM_SHELLHOOK = RegisterWindowMessage("SHELLHOOK");
 
         public int AvailableWidth
         {
@@ -204,10 +208,11 @@ namespace Altatia.GUI
             RegisterShellHookWindow(source.Handle);
         }
 
-        internal static void UnregisterMediaKeys(System.Windows.Window window)
+        internal static void UnregisterMediaKeys(System.Windows.Window window, HwndSourceHook hook)
         {
             HwndSource source = PresentationSource.FromVisual(window) as HwndSource;
             DeregisterShellHookWindow(source.Handle);
+            source.RemoveHook(hook);
         }
 
         internal static void MakeLayeredTransparent(System.Windows.Window window)
@@ -349,7 +354,10 @@ namespace Altatia.GUI
                 encoder.Save(stream);
                 stream.Position = 0;
 
-                return new Bitmap(stream).GetHbitmap();
+                using (Bitmap bitmap = new Bitmap(stream))
+                {
+                    return bitmap.GetHbitmap();
+                }
             }
         }
 

@@ -129,6 +129,9 @@ namespace Altatia.GUI
     {
       if ( width > 0 && height > 0 )
       {
+        image = null;
+        bounds = Rect.Empty;
+
         if ( input != null )
         {
           if ( input is IRenderer renderer )

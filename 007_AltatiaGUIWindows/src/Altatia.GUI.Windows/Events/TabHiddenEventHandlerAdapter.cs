@@ -17,7 +17,7 @@ namespace Altatia.GUI.Events
 		{
 			return (sender, e) =>
 			{
-				if (Element.SelectedItem != tabItem)
+				if (e.RemovedItems.Contains(tabItem))
 				{
 					action();
 				}

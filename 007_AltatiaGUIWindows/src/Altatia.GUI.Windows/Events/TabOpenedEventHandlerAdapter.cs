@@ -17,7 +17,7 @@ namespace Altatia.GUI.Events
 		{
 			return (sender, e) =>
 			{
-				if (Element.SelectedItem == tabItem)
+				if (e.AddedItems.Contains(tabItem))
 				{
 					action();
 				}

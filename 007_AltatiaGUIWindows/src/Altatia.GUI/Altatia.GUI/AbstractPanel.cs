@@ -199,6 +199,11 @@ namespace Altatia.GUI
           e.Effects = DragDropEffects.Copy;
           e.Handled = true;
         }
+        else
+        {
+          e.Effects = DragDropEffects.None;
+          e.Handled = true;
+        }
 
         RemoveHitTest( Canvas.Children );
       }

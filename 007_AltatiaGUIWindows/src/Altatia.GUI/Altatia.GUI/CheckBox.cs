@@ -31,7 +31,7 @@ namespace Altatia.GUI
     public override int Width
     {
       set => throw new NotSupportedException();
-      get => Toolkit.ToInt( Element.Width );
+      get => Toolkit.ToInt( Element.DesiredSize.Width );
     }
 
     public override int Height

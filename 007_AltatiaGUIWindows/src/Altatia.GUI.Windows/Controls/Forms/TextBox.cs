@@ -43,6 +43,7 @@ namespace Altatia.GUI
                     this.Element.PreviewMouseLeftButtonDown -= this.OnMouseLeftButtonDown;
 
                     this.Element.PreviewKeyDown -= this.OnKeyDown;
+                    this.Element.TextChanged -= this.OnTextChanged;
                 }
                 else if (this.suggestions.Count == 0 && value.Count > 0)
                 {

@@ -24,6 +24,7 @@ namespace Altatia.GUI
         private const long AppCommandMediaPreviousTrack = 0xC0000;
         private const long AppCommandMediaStop = 0xD0000;
         private const long AppCommandMediaPlayPause = 0xE0000;
+        private const long HShellAppCommand = 12;
 
         private readonly WPFWindow window;
         private readonly CustomDrawableCanvas client;
@@ -339,7 +340,7 @@ namespace Altatia.GUI
             {
                 if (window.IsLoaded)
                 {
-                    Toolkit.UnregisterMediaKeys(window);
+                    Toolkit.UnregisterMediaKeys(window, WndProc);
                 }
             }
         }
@@ -590,16 +591,14 @@ namespace Altatia.GUI
                 if (html != null)
                 {
                     var img = new Regex(@"<img[^>]+src=""([^""""]*)""").Match(html);
-                    if (img.Success)
+                    if (img.Success && Uri.TryCreate(img.Groups[1].Value, UriKind.Absolute, out var imageUrl))
                     {
-                        var url = img.Groups[1].Value;
-                        Toolkit.FireEvent(droppedUrl, new Uri(url));
+                        Toolkit.FireEvent(droppedUrl, imageUrl);
                     }
                     var tag = new Regex(@"<a[^>]+href=""([^""""]*)""").Match(html);
-                    if (tag.Success)
+                    if (tag.Success && Uri.TryCreate(tag.Groups[1].Value, UriKind.Absolute, out var linkUrl))
                     {
-                        var url = tag.Groups[1].Value;
-                        Toolkit.FireEvent(droppedUrl, new Uri(url));
+                        Toolkit.FireEvent(droppedUrl, linkUrl);
                     }
                 }
                 Toolkit.FireEvent(DragLeft);
@@ -617,6 +616,11 @@ namespace Altatia.GUI
 
         private IntPtr WndProc(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled)
         {
+            if (msg != Toolkit.WM_SHELLHOOK || (long)wParam != HShellAppCommand)
+            {
+                return IntPtr.Zero;
+            }
+
             switch ((long)lParam)
             {
                 case AppCommandMediaStop:
