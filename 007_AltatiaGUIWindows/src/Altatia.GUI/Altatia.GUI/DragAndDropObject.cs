@@ -119,9 +119,9 @@ namespace Altatia.GUI
 
       Point position = Toolkit.MousePosition;
       hintLabel.Content = hint;
-      window.UpdateLayout();
-      hintWindow.Left = Toolkit.ToInt( position.X - hintWindow.Width / 2 );
-      hintWindow.Top = Toolkit.ToInt( position.Y - hintWindow.Height );
+      hintWindow.UpdateLayout();
+      hintWindow.Left = Toolkit.ToInt( position.X - hintWindow.ActualWidth / 2 );
+      hintWindow.Top = Toolkit.ToInt( position.Y - hintWindow.ActualHeight );
     }
 
     private void DisposeHint()

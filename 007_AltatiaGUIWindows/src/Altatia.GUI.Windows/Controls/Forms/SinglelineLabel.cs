@@ -199,6 +199,7 @@ namespace Altatia.GUI
                 {
                     this.toolTipArea = new Rectangle();
                     this.toolTipArea.Fill = Brushes.Transparent;
+                    this.toolTipArea.Visibility = this.IsVisible ? Visibility.Visible : Visibility.Hidden;
                     this.Add(this.toolTipArea);
                 }
 

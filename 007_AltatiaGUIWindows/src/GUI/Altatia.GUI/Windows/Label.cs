@@ -268,6 +268,7 @@ namespace Altatia.GUI
                 {
                     this.toolTipArea = new Rectangle();
                     this.toolTipArea.Fill = System.Windows.Media.Brushes.Transparent;
+                    this.toolTipArea.Visibility = this.IsVisible ? System.Windows.Visibility.Visible : System.Windows.Visibility.Hidden;
                     this.Add(this.toolTipArea);
                 }
                 this.toolTipArea.ToolTip = this.text;
