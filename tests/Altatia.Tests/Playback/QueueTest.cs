@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Altatia.Backend.Executors.Queue;
+using Altatia.Backend.Executors.SongQueues;
 using Xunit;
 
 namespace Altatia.Tests.Playback
@@ -123,6 +124,31 @@ namespace Altatia.Tests.Playback
 
             queue.Add(new[] { "y" });
             Assert.Equal(new[] { "a", "b", "x", "y" }, queue.Enqueued);
+        }
+
+        [Fact]
+        public void ShuffledQueueNamesAsNextTheSongForwardPlaysAlsoAfterBack()
+        {
+            ISongQueue queue = new EmptyQueue(true, false).WithFiles(new[] { "a", "b" }, true, false);
+            Assert.Equal(new[] { "a", "b" }, new[] { queue.Current, queue.Next });
+            queue.Forward();
+            queue.Back();
+
+            Assert.Equal(new[] { "a", "b" }, new[] { queue.Current, queue.Next });
+            Assert.True(queue.Forward());
+            Assert.Equal("b", queue.Current);
+        }
+
+        [Fact]
+        public void AddingToAWeakShuffledQueueKeepsTheCurrentSong()
+        {
+            RandomQueue queue;
+            do queue = new RandomQueue(new string[0], Files, Files, true, false, false);
+            while (queue.Current == Files[0]);
+            string current = queue.Current;
+            queue.WithFiles(new[] { "x" }, false, true);
+
+            Assert.Equal(new[] { current, "x" }, new[] { queue.Current, queue.Next });
         }
     }
 }

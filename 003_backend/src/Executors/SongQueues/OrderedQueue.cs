@@ -99,14 +99,15 @@ namespace Altatia.Backend.Executors.SongQueues
                 {
                     if (actual.Count > 0)
                     {
-                        actual.RemoveRange(1, actual.Count - 1);
-                        if (actual.Count > enqueued.Count)
+                        int upcoming = actual.Count - 1;
+                        actual.RemoveRange(1, upcoming);
+                        if (upcoming > enqueued.Count)
                         {
                             enqueued.Clear();
                         }
                         else
                         {
-                            enqueued.RemoveRange(enqueued.Count - actual.Count, actual.Count);
+                            enqueued.RemoveRange(enqueued.Count - upcoming, upcoming);
                         }
                     }
                     else

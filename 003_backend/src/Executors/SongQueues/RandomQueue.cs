@@ -89,7 +89,7 @@ namespace Altatia.Backend.Executors.SongQueues
             {
                 if (actual.Count > 1)
                 {
-                    return actual[current < next ? next - 1 : next];
+                    return actual[next < current ? next : next + 1];
                 }
                 else
                 {
@@ -118,15 +118,13 @@ namespace Altatia.Backend.Executors.SongQueues
                 {
                     if (actual.Count > 0)
                     {
+                        actual.RemoveRange(0, current);
+                        current = 0;
+                        foreach (string song in actual.GetRange(1, actual.Count - 1))
+                        {
+                            enqueued.Remove(song);
+                        }
                         actual.RemoveRange(1, actual.Count - 1);
-                        if (actual.Count > enqueued.Count)
-                        {
-                            enqueued.Clear();
-                        }
-                        else
-                        {
-                            enqueued.RemoveRange(enqueued.Count - actual.Count, actual.Count);
-                        }
                     }
                     else
                     {
@@ -176,7 +174,7 @@ namespace Altatia.Backend.Executors.SongQueues
             {
                 actual.Insert(0, history[history.Count - 1]);
                 history.RemoveAt(history.Count - 1);
-                next = current + 1;
+                next = current;
                 current = 0;
                 return true;
             }
