@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using Altatia.Backend.Executors;
@@ -95,6 +96,24 @@ namespace Altatia.Tests.Backend
             using (var written = new Bitmap(old.Path))
                 Assert.Equal(new Size(300, 200), written.Size);
             Assert.True(found["A"].Bitmap.Width <= 156);
+        }
+
+        [Fact]
+        public void ReplacedCoverKeepsTheFormatOfTheChosenImage()
+        {
+            string song = files.Mp3("A/1.mp3", "One", "X", "Rock", "A", 1, 1);
+            CoverData old = CoverFactory.Load(Image("A/old.png", 20, 20, Color.Red));
+            string jpeg = Path.Combine(files.Root, "new.jpg");
+            using (var image = new Bitmap(new MemoryStream(TestFiles.Png(300, 200, Color.Blue))))
+                image.Save(jpeg, ImageFormat.Jpeg);
+            CoverData picked = CoverFactory.Load(jpeg);
+
+            executor.ReplaceCover(Album("A", song), Path.GetDirectoryName(song), old, CoverFactory.Resize(picked, 156), picked.Bitmap);
+            executor.Shutdown();
+
+            Assert.EndsWith(".jpeg", found["A"].Path);
+            using (var written = new Bitmap(found["A"].Path))
+                Assert.Equal(ImageFormat.Jpeg, written.RawFormat);
         }
     }
 }

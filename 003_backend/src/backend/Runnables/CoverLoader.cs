@@ -23,7 +23,11 @@ namespace Altatia.Backend.Runnables {
         private static CoverData GetLargest(params CoverData[] covers) {
             CoverData max = null;
             foreach (CoverData cover in covers) {
-                if (cover == null || max != null && cover.Bitmap.Width * cover.Bitmap.Height <= max.Bitmap.Width * max.Bitmap.Height) continue;
+                if (cover == null || max != null && cover.Bitmap.Width * cover.Bitmap.Height <= max.Bitmap.Width * max.Bitmap.Height) {
+                    cover?.Bitmap.Dispose();
+                    continue;
+                }
+                max?.Bitmap.Dispose();
                 max = cover;
             }
 

@@ -74,7 +74,9 @@ namespace Altatia.Backend.Runnables {
         }
 
         private void SaveAndFire(string path) {
-            new Bitmap(originalImage).Save(path);
+            using (Bitmap copy = new Bitmap(originalImage)) {
+                copy.Save(path, ImageFormat.MemoryBmp.Equals(originalImage.RawFormat) ? ImageFormat.Bmp : originalImage.RawFormat);
+            }
             DateTime timestamp = File.GetLastWriteTimeUtc(path);
             executor.FireFoundCover(album, new CoverData(path, timestamp, newCover.Bitmap, newCover.DpiX, newCover.DpiY));
         }

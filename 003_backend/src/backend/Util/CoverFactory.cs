@@ -55,9 +55,7 @@ namespace Altatia.Backend.Util {
 
         private static Image LoadImageFromImageFile(string path) {
             try {
-                using (FileStream stream = new FileStream(path, FileMode.Open, FileAccess.Read)) {
-                    return Image.FromStream(stream);
-                }
+                return Image.FromStream(new MemoryStream(System.IO.File.ReadAllBytes(path)));
             } catch (IOException) {
                 Logger.Info("Failed to open \"{}\"", path);
                 return null;

@@ -9,7 +9,12 @@ namespace Altatia.Backend.Util {
 
         internal static Bitmap EnsureSize(Image image, int size, float dpiX, float dpiY) {
             if (image == null) return null;
-            if (!(image is Bitmap)) return EnsureSize(new Bitmap(image), size, dpiX, dpiY);
+            if (!(image is Bitmap)) {
+                Bitmap copy = new Bitmap(image);
+                Bitmap sized = EnsureSize(copy, size, dpiX, dpiY);
+                if (sized != copy) copy.Dispose();
+                return sized;
+            }
             Bitmap bitmap = (Bitmap) image;
             if (bitmap.Width <= size * dpiX / DEFAULT_DPI && bitmap.Height <= size * dpiY / DEFAULT_DPI) return bitmap;
             Bitmap resized = Resize(bitmap, size, dpiX, dpiY);

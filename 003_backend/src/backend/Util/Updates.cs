@@ -23,7 +23,7 @@ namespace Altatia.Backend.Util {
             string url = string.Format(URL, CurrentVersion, GetFlavor());
             WebClient client = new WebClient();
             client.DownloadStringCompleted +=
-                delegate(object sender, DownloadStringCompletedEventArgs e) { DownloadCompleted(updateReceived, e); };
+                delegate(object sender, DownloadStringCompletedEventArgs e) { using (client) DownloadCompleted(updateReceived, e); };
             client.DownloadStringAsync(new Uri(url));
         }
 
