@@ -348,7 +348,7 @@ namespace Altatia.Frontend
 		private void CreatePlaylist()
 		{
 			Logger.Info("Create a new empty playlist");
-			MusicCollection.AddPlaylist(string.Empty, Enumerables.Empty<Song>());
+			MusicCollection?.AddPlaylist(string.Empty, Enumerables.Empty<Song>());
 		}
 
 		private void RenamePlaylist(AbstractNavigationButton button, Playlist playlist)

@@ -89,5 +89,20 @@ namespace Altatia.Tests.Frontend
             Assert.True(controls[2].Disposed);
             Assert.False(controls[3].Disposed);
         }
+
+        [Fact]
+        public void OrderedManagerSelectingNothingClearsTheSelectionWhileSomeControlsAreMissing()
+        {
+            var manager = new OrderedSelectionManager<string, Control>();
+            manager.Replace(new[] { "a", "b", "c" });
+            var control = new Control();
+            manager.Set(1, control);
+            control.Click(Modifier.None);
+
+            manager.Select(null);
+
+            Assert.Equal(0, manager.SelectionCount);
+            Assert.False(control.IsSelected);
+        }
     }
 }

@@ -1,4 +1,8 @@
+using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
 using Altatia.Frontend.Renderers;
 using Altatia.GUI.Graphics;
 using Xunit;
@@ -77,6 +81,19 @@ namespace Altatia.Tests.Frontend
             Assert.All(drawing.Colors, color => Assert.Equal(0x333333FFu, color));
             Assert.All(drawing.Coordinates, value => Assert.InRange(value, 0, 48));
             Assert.Contains(drawing.Coordinates, value => value > 24);
+        }
+
+        [Theory]
+        [InlineData("M 0 0 L 24 24 Z ")]
+        [InlineData("M 0,0  L 24,24 Z")]
+        [InlineData("M 0 0 Q 12 0 24 24 L 24 24")]
+        public void PathWithStraySeparatorsOrAnUnsupportedCommandIsParsed(string data)
+        {
+            MethodInfo parse = typeof(SvgParser).GetMethod("Parse", BindingFlags.NonPublic | BindingFlags.Static);
+            var task = Task.Run(() => (List<double[]>)parse.Invoke(null, new object[] { data, 48.0, 48.0 }));
+
+            Assert.True(task.Wait(TimeSpan.FromSeconds(5)), "the parser does not finish");
+            Assert.Equal(new[] { 0.0, 0.0, 0.5, 0.5 }, task.Result.SelectMany(segment => segment));
         }
     }
 }

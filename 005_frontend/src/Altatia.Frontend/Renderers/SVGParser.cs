@@ -169,11 +169,12 @@ namespace Altatia.Frontend.Renderers
 		{
 			List<double[]> values = new List<double[]>();
 			int v = 0;
-			string[] tokens = path.Split(new char[] { ' ', ',' });
+			string[] tokens = path.Split(new char[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
 			string previous = null;
 			double x = 0.0, y = 0.0;
 			while (v < tokens.Length)
 			{
+				int first = v;
 				string letter = tokens[v++];
 				if (letter.Length != 1 || !SvgParser.IsValid(letter[0]))
 				{
@@ -249,6 +250,8 @@ namespace Altatia.Frontend.Renderers
 					}
 				}
 				previous = letter;
+				// numbers that no command takes (after a close or an unsupported command) are skipped
+				v = Math.Max(v, first + 1);
 			}
 			return values;
 		}

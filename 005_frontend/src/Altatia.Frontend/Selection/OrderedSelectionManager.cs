@@ -168,7 +168,7 @@ namespace Altatia.Frontend.Selection
 			for (int i = 0; i < this.controls.Count; i++)
 			{
 				TControl? sel = this.controls[i];
-				if (ReferenceEquals(control, sel))
+				if (sel != null && ReferenceEquals(control, sel))
 				{
 					sel.IsSelected = true;
 					this.selected[i] = true;

@@ -200,6 +200,10 @@ namespace Altatia.Frontend.Views
 		private void Drop(IDropObject obj)
 		{
 			DisposeDropMarker();
+			if (obj.ID != dndId)
+			{
+				return;
+			}
 
 			var index = (obj.MouseY + 14) / 28;
 			selectionManager.MoveSelection(index);
