@@ -214,7 +214,7 @@ namespace Altatia.Frontend
 			var value = library.Settings.Resume == ResumeMode.Always ||
 				(library.Settings.Resume == ResumeMode.AudiobooksOnly &&
 				library.Playback.CurrentFile != null && library.MusicCollection
-				.FindSong(library.Playback.CurrentFile) is Song song && IsAudiobook(song));
+				?.FindSong(library.Playback.CurrentFile) is Song song && IsAudiobook(song));
 
 			if(value != library.Playback.Store)
 			{

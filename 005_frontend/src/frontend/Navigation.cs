@@ -243,9 +243,13 @@ namespace Altatia.Frontend
 					button.Text = playlist.Name;
 					editors.Remove(playlist);
 				}
-				else
+				else if (string.IsNullOrEmpty(playlist.Name))
 				{
 					button = CreateEditor(playlist, false);
+				}
+				else
+				{
+					button = CreateButton(playlist, false);
 				}
 				playlistButtons.Add(button, playlist);
 				editors.Remove(playlist);
@@ -287,6 +291,10 @@ namespace Altatia.Frontend
 				if (playlistButtons.Remove(editor))
 				{
 					editor.Dispose();
+				}
+				if (selectedButton == editor)
+				{
+					Select(albumsButton);
 				}
 			}
 			else

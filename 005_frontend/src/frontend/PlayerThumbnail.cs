@@ -227,9 +227,9 @@ namespace Altatia.Frontend
 					playButton.ImageSource = new PreviewPauseButtonRenderer();
 				else
 					playButton.ImageSource = new PreviewPlayButtonRenderer();
-
-				this.paused = paused;
 			}
+
+			this.paused = paused;
 		}
 
 		private void Update(TimeSpan position)

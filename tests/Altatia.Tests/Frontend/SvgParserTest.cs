@@ -87,13 +87,13 @@ namespace Altatia.Tests.Frontend
         [InlineData("M 0 0 L 24 24 Z ")]
         [InlineData("M 0,0  L 24,24 Z")]
         [InlineData("M 0 0 Q 12 0 24 24 L 24 24")]
-        public void PathWithStraySeparatorsOrAnUnsupportedCommandIsParsed(string data)
+        public async Task PathWithStraySeparatorsOrAnUnsupportedCommandIsParsed(string data)
         {
             MethodInfo parse = typeof(SvgParser).GetMethod("Parse", BindingFlags.NonPublic | BindingFlags.Static);
             var task = Task.Run(() => (List<double[]>)parse.Invoke(null, new object[] { data, 48.0, 48.0 }));
 
-            Assert.True(task.Wait(TimeSpan.FromSeconds(5)), "the parser does not finish");
-            Assert.Equal(new[] { 0.0, 0.0, 0.5, 0.5 }, task.Result.SelectMany(segment => segment));
+            Assert.Same(task, await Task.WhenAny(task, Task.Delay(TimeSpan.FromSeconds(5)))); // else the parser hangs
+            Assert.Equal(new[] { 0.0, 0.0, 0.5, 0.5 }, (await task).SelectMany(segment => segment));
         }
     }
 }

@@ -101,7 +101,7 @@ namespace Altatia.Frontend.ErrorReport
 
 		private void OpenLogFile()
 		{
-			Process.Start(Logger.File);
+			Process.Start(Logger.File)?.Dispose();
 		}
 	}
 }

@@ -41,6 +41,7 @@ namespace Altatia.Frontend.Views
 				{
 					scrollPanel.Dispose();
 					scrollPanel = null;
+					loadingRing = null;
 					selectionManager.ClearAll();
 				}
 			}

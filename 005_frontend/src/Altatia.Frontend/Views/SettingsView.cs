@@ -245,7 +245,7 @@ namespace Altatia.Frontend.Views
 				}
 			}
 
-			SortedList<string, string> inverted = new();
+			Dictionary<string, string> inverted = new();
 			foreach (KeyValuePair<string, string> pair in sorted)
 			{
 				inverted.Add(pair.Value, pair.Key);

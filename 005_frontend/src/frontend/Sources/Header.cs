@@ -86,6 +86,7 @@ namespace Altatia.Frontend
             volumePopupSlider.Minimum = 0;
             volumePopupSlider.Maximum = 100;
             volumePopupSlider.Value = Convert.ToInt32(Settings.Volume * 100);
+            volumePopupSlider.ValueChanged += ApplyVolume;
 
             volumePopup.Closed += ResetVolumeButton;
 
@@ -256,7 +257,6 @@ namespace Altatia.Frontend
                 volumePopupSlider.Left = 8;
                 volumePopupSlider.Top = 8;
                 volumePopupSlider.Width = 180;
-                volumePopupSlider.ValueChanged += ApplyVolume;
                 volumePopup.Left = infoPanel.Left - 8 - 24;
                 volumePopup.Top = infoPanel.Bottom;
                 volumePopup.Width = volumePopupSlider.Width + 16;

@@ -58,6 +58,15 @@ namespace Altatia.Frontend.Util
 			try
 			{
 				Thread.Sleep(duration);
+				lock (mutex)
+				{
+					if (thread != Thread.CurrentThread)
+					{
+						return;
+					}
+					// Start no longer interrupts this thread: the action runs to its end
+					thread = null;
+				}
 				action.Invoke();
 			}
 			catch (ThreadInterruptedException)

@@ -92,6 +92,7 @@ namespace Altatia.Frontend.Views
                 {
                     this.mediaPanel.Dispose();
                     this.mediaPanel = null;
+                    this.loadingRing = null;
                 }
 
                 this.selectedCategory = null;

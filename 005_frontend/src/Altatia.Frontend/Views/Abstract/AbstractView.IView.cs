@@ -19,6 +19,7 @@ namespace Altatia.Frontend.Views
 		public virtual void Dispose()
 		{
 			Deactivate();
+			application.Window.Closed -= Deactivate;
 			panel.Dispose();
 		}
 	}

@@ -16,7 +16,7 @@ namespace Altatia.Frontend.Views
 			this.application = application;
 			this.panel = panel;
 			alive = true;
-			application.Window.Closed += () => alive = false;
+			application.Window.Closed += Deactivate;
 			panel.SizeChanged += Layout;
 		}
 

@@ -147,7 +147,7 @@ namespace Altatia.Frontend.Views {
       Logger.Info("Refresh search for \"{}\"", this.query);
       ICollection<Album> newAlbums = this.MusicCollection?.SearchAlbums(this.query) ?? new List<Album>();
       ICollection<Song> newSongs = this.MusicCollection?.SearchSongs(this.query) ?? new List<Song>();
-      Logger.Info("Found {} album(s) and {} song(s)", albums.Count, songs.Count);
+      Logger.Info("Found {} album(s) and {} song(s)", newAlbums.Count, newSongs.Count);
       bool update = false;
       foreach (Album album in albums) {
         if (newAlbums.Contains(album)) {

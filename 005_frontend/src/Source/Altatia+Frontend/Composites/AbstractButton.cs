@@ -91,7 +91,7 @@ namespace Altatia.Frontend.Composites {
 		/// <summary>
 		/// Stops drawing all button controls.
 		/// </summary>
-		internal void Dispose() {
+		internal virtual void Dispose() {
 			this.selection.Dispose();
 			this.panel.Dispose();
 		}

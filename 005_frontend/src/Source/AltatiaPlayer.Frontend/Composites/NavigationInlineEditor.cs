@@ -10,6 +10,7 @@ namespace Altatia.Frontend.Composites {
 		private readonly IWindow window;
 		private readonly ITextBox textBox;
 		private readonly Func<string, bool> validate;
+		private readonly Action closing;
 		
 		private DateTime? timeout = null;
 		
@@ -20,18 +21,24 @@ namespace Altatia.Frontend.Composites {
 			textBox.Focus(true);
 			textBox.KeyPressed += KeyPressed;
 			textBox.FocusLost += FocusLost;
-			window.Closing += delegate {
+			closing = delegate {
 				var handler = RevertText;
 				if (handler != null) {
 					handler();
 				}
 			};
+			window.Closing += closing;
 			this.window = window;
 			this.validate = validate;
 		}
 		
 		internal event Action<string> ApplyText;
 		internal event Action RevertText;
+		
+		internal override void Dispose() {
+			window.Closing -= closing;
+			base.Dispose();
+		}
 		
 		internal override void Layout(int y, int width, int margin) {
 			base.Layout(y, width, margin);

@@ -94,7 +94,7 @@ namespace Altatia.Frontend
 			finally
 			{
 				alive = false;
-				listener.SavePlaybackPosition();
+				listener?.SavePlaybackPosition();
 				backend?.Shutdown();
 			}
 		}
