@@ -163,8 +163,10 @@ namespace Altatia.Tests.Frontend
             Cover("A/front.png", 60, 50);
             File.SetLastWriteTimeUtc(cover, DateTime.UtcNow.AddMinutes(1));
             var again = new BackendService(files);
-            var next = new LoadingListener(profile, again, action => action());
-            next.CheckForModifications();
+            var windowThread = new object();
+            var next = new LoadingListener(profile, again, action => { lock (windowThread) action(); });
+            lock (windowThread) // as on the window's thread, the backend's updates wait until the check has asked for all
+                next.CheckForModifications();
             again.Shutdown();
 
             MusicCollection collection = next.MusicCollection;
