@@ -32,7 +32,7 @@ namespace Altatia.Backend.Executors
         /// <summary>
         ///     Queues the runnable behind the ones scheduled before.
         /// </summary>
-        internal void Shedule(Runnables.ICancelableRunnable runnable)
+        internal void Schedule(Runnables.ICancelableRunnable runnable)
         {
             lock (queue)
             {

@@ -75,7 +75,7 @@ namespace Altatia.Backend.Executors
         /// <param name="path">Path to load from.</param>
         public void LoadMusicCollection(string path)
         {
-            Shedule(new MusicCollectionLoader(this, path));
+            Schedule(new MusicCollectionLoader(this, path));
         }
 
         /// <summary>
@@ -84,7 +84,7 @@ namespace Altatia.Backend.Executors
         /// <param name="path">Path to load from.</param>
         public void RefreshMusicCollection(string path, ICollection<SongData> existing)
         {
-            Shedule(new MusicCollectionUpdater(this, path, existing));
+            Schedule(new MusicCollectionUpdater(this, path, existing));
         }
 
         /// <summary>
@@ -93,7 +93,7 @@ namespace Altatia.Backend.Executors
         /// <param name="data">Data for writing.</param>
         public void Save(ICollection<SongData> data)
         {
-            Shedule(new MusicCollectionWriter(this, data));
+            Schedule(new MusicCollectionWriter(this, data));
         }
 
         /// <summary>
@@ -104,7 +104,7 @@ namespace Altatia.Backend.Executors
         /// <param name="data">Data for writing.</param>
         public void WriteData(string target, string backup, byte[] data)
         {
-            Shedule(new FileWriter(target, backup, data));
+            Schedule(new FileWriter(target, backup, data));
         }
 
         /// <summary>
@@ -114,7 +114,7 @@ namespace Altatia.Backend.Executors
         /// <param name="backup">Backup to restore from.</param>
         internal void RestoreData(string target, string backup)
         {
-            Shedule(new FileRestorer(target, backup));
+            Schedule(new FileRestorer(target, backup));
         }
 
         /// <summary>
@@ -125,7 +125,7 @@ namespace Altatia.Backend.Executors
         /// <param name="size">Size limit to search.</param>
         public void LoadCover(Album album, IList<string> paths, int size)
         {
-            Shedule(new CoverLoader(this, album, paths, size));
+            Schedule(new CoverLoader(this, album, paths, size));
         }
 
         /// <summary>
@@ -139,11 +139,11 @@ namespace Altatia.Backend.Executors
         {
             if (existingCover == null)
             {
-                Shedule(new CoverLoader(this, album, paths, size));
+                Schedule(new CoverLoader(this, album, paths, size));
             }
             else if (existingCover.Path != null)
             {
-                Shedule(new CoverUpdater(this, album, paths, size, existingCover));
+                Schedule(new CoverUpdater(this, album, paths, size, existingCover));
             }
         }
 
@@ -157,7 +157,7 @@ namespace Altatia.Backend.Executors
         /// <param name="originalImage">Image of the source file in full size.</param>
         public void ReplaceCover(Album album, string rootPath, CoverData oldCover, CoverData newCover, Bitmap originalImage)
         {
-            Shedule(new CoverReplacer(this, album, rootPath, oldCover, newCover, originalImage));
+            Schedule(new CoverReplacer(this, album, rootPath, oldCover, newCover, originalImage));
         }
 
         /// <summary>
@@ -189,7 +189,7 @@ namespace Altatia.Backend.Executors
             {
                 if (unwrittenChanges.Count > 0)
                 {
-                    Shedule(
+                    Schedule(
                         new DelayedRunnable(
                             new MusicCollectionWriter(this, new List<SongData>(unwrittenChanges))));
                 }

@@ -27,8 +27,8 @@ namespace Altatia.Backend.Executors
             queue = new SongQueue();
             player = new BassPlayer();
             player.PositionChanged += position => PositionChanged?.Invoke(position);
-            player.Finished += () => Shedule(new Command(Finish));
-            Shedule(new Command(player.Init));
+            player.Finished += () => Schedule(new Command(Finish));
+            Schedule(new Command(player.Init));
         }
 
         /// <summary>
@@ -65,7 +65,7 @@ namespace Altatia.Backend.Executors
             set
             {
                 volume = value;
-                Shedule(new Command(() => player.Volume = value));
+                Schedule(new Command(() => player.Volume = value));
             }
         }
 
@@ -78,7 +78,7 @@ namespace Altatia.Backend.Executors
             set
             {
                 shuffle = value;
-                Shedule(new Command(() => queue.Shuffle = value));
+                Schedule(new Command(() => queue.Shuffle = value));
             }
         }
 
@@ -91,7 +91,7 @@ namespace Altatia.Backend.Executors
             set
             {
                 repeat = value;
-                Shedule(new Command(() =>
+                Schedule(new Command(() =>
                 {
                     queue.Repeat = value;
                     SongChanged?.Invoke(queue.Previous, queue.Current, queue.Next);
@@ -104,7 +104,7 @@ namespace Altatia.Backend.Executors
         /// </summary>
         public void Play(IList<string> files)
         {
-            Shedule(new Command(() =>
+            Schedule(new Command(() =>
             {
                 queue.Set(files, Order.UNSPECIFIED);
                 Continue(true);
@@ -116,7 +116,7 @@ namespace Altatia.Backend.Executors
         /// </summary>
         public void Play(IList<string> files, int start)
         {
-            Shedule(new Command(() =>
+            Schedule(new Command(() =>
             {
                 queue.Set(files, start, Order.KEEP_CURRENT);
                 Continue(true);
@@ -136,7 +136,7 @@ namespace Altatia.Backend.Executors
         /// </summary>
         public void Append(IList<string> files)
         {
-            Shedule(new Command(() =>
+            Schedule(new Command(() =>
             {
                 bool idle = queue.Current == null;
                 queue.Add(files);
@@ -149,7 +149,7 @@ namespace Altatia.Backend.Executors
         /// </summary>
         public void Update(IList<string> files)
         {
-            Shedule(new Command(() =>
+            Schedule(new Command(() =>
             {
                 string current = queue.Current;
                 queue.Set(files, Math.Max(0, files.IndexOf(current)), Order.KEEP_ALL);
@@ -162,7 +162,7 @@ namespace Altatia.Backend.Executors
         /// </summary>
         public void Restore(IReadOnlyList<string> files, string currentFile, TimeSpan position)
         {
-            Shedule(new Command(() =>
+            Schedule(new Command(() =>
             {
                 List<string> list = new List<string>(files);
                 queue.Set(list, Math.Max(0, list.IndexOf(currentFile)), Order.KEEP_ALL);
@@ -183,7 +183,7 @@ namespace Altatia.Backend.Executors
         /// </summary>
         public void SendEnqueuedSongs()
         {
-            Shedule(new Command(() => EnqueuedChanged?.Invoke(queue.Enqueued)));
+            Schedule(new Command(() => EnqueuedChanged?.Invoke(queue.Enqueued)));
         }
 
         /// <summary>
@@ -191,7 +191,7 @@ namespace Altatia.Backend.Executors
         /// </summary>
         public void Continue()
         {
-            Shedule(new Command(() => Continue(false)));
+            Schedule(new Command(() => Continue(false)));
         }
 
         /// <summary>
@@ -199,7 +199,7 @@ namespace Altatia.Backend.Executors
         /// </summary>
         public void Pause()
         {
-            Shedule(new Command(() =>
+            Schedule(new Command(() =>
             {
                 paused = true;
                 player.Pause();
@@ -212,7 +212,7 @@ namespace Altatia.Backend.Executors
         /// </summary>
         public void Backwards()
         {
-            Shedule(new Command(() => Start(queue.Backward(), TimeSpan.Zero)));
+            Schedule(new Command(() => Start(queue.Backward(), TimeSpan.Zero)));
         }
 
         /// <summary>
@@ -220,7 +220,7 @@ namespace Altatia.Backend.Executors
         /// </summary>
         public void Forwards()
         {
-            Shedule(new Command(() => Start(queue.Forward(), TimeSpan.Zero)));
+            Schedule(new Command(() => Start(queue.Forward(), TimeSpan.Zero)));
         }
 
         /// <summary>
@@ -228,7 +228,7 @@ namespace Altatia.Backend.Executors
         /// </summary>
         public void Seek(TimeSpan position)
         {
-            Shedule(new Command(() => player.Position = position));
+            Schedule(new Command(() => player.Position = position));
         }
 
         /// <summary>
@@ -236,7 +236,7 @@ namespace Altatia.Backend.Executors
         /// </summary>
         internal override void Shutdown()
         {
-            Shedule(new Command(player.Shutdown));
+            Schedule(new Command(player.Shutdown));
             base.Shutdown();
         }
 

@@ -29,7 +29,7 @@ namespace Altatia.Backend.Executors
         /// <param name="downloading">Whether to download the installer of a newer version.</param>
         public void CheckLatestVersion(UpdateFile existing, bool downloading)
         {
-            Shedule(new VersionChecker(this, existing, downloading));
+            Schedule(new VersionChecker(this, existing, downloading));
         }
 
         /// <summary>

@@ -16,7 +16,7 @@ namespace Altatia.Backend.Runnables {
 
         public override void Invoke() {
             // the answer arrives on another thread: handle it on the executor's
-            Updates.CheckNewestVersion(latest => executor.Shedule(new UpdateDownloader(executor, existing, latest, downloading)));
+            Updates.CheckNewestVersion(latest => executor.Schedule(new UpdateDownloader(executor, existing, latest, downloading)));
         }
     }
 }
