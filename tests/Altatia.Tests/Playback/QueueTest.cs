@@ -16,11 +16,11 @@ namespace Altatia.Tests.Playback
             var pool = new Pool<string>();
             pool.Append(new[] { "a", "b", "c" }, Order.UNSPECIFIED);
 
-            Assert.Equal(new string[] { null, "a", "b" }, new[] { pool.Precessor, pool.Current, pool.Successor });
+            Assert.Equal(new string[] { null, "a", "b" }, new[] { pool.Predecessor, pool.Current, pool.Successor });
             Assert.True(pool.Next());
             Assert.True(pool.Next());
             Assert.False(pool.Next());
-            Assert.Equal(new[] { "b", "c", null }, new[] { pool.Precessor, pool.Current, pool.Successor });
+            Assert.Equal(new[] { "b", "c", null }, new[] { pool.Predecessor, pool.Current, pool.Successor });
             Assert.Equal(new[] { "a", "b", "c" }, pool.Done);
             Assert.True(pool.Previous());
             Assert.Equal(new[] { "a", "b" }, pool.Done);
@@ -42,7 +42,7 @@ namespace Altatia.Tests.Playback
             pool.Clear();
             pool.Append(Files, Order.KEEP_ALL);
             Assert.Equal(Files, pool.Enqueued);
-            Assert.Null(pool.Precessor);
+            Assert.Null(pool.Predecessor);
         }
 
         [Fact]
@@ -54,9 +54,9 @@ namespace Altatia.Tests.Playback
             Pool<string> duplicate = pool.Duplicate();
 
             Assert.Equal(Files, duplicate.Enqueued.OrderBy(f => f));
-            Assert.Null(duplicate.Precessor);
+            Assert.Null(duplicate.Predecessor);
             duplicate.ApplyHistoryOf(pool);
-            Assert.Equal(pool.Current, duplicate.Precessor);
+            Assert.Equal(pool.Current, duplicate.Predecessor);
         }
 
         [Fact]

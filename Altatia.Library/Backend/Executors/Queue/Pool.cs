@@ -34,7 +34,7 @@ namespace Altatia.Backend.Executors.Queue
         /// <remarks>
         /// Returns <code>null</code> if there is no such element.
         /// </remarks>
-        public T Precessor => position > 0 ? items[position - 1] : (history.Count > 0 ? history[history.Count - 1] : null);
+        public T Predecessor => position > 0 ? items[position - 1] : (history.Count > 0 ? history[history.Count - 1] : null);
 
         /// <summary>
         /// Gets the current element.

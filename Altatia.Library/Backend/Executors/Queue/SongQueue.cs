@@ -44,7 +44,7 @@ namespace Altatia.Backend.Executors.Queue
         /// <remarks>
         /// Returns <code>null</code> if there is no such song.
         /// </remarks>
-        public string Previous => actual.Precessor;
+        public string Previous => actual.Predecessor;
 
         /// <summary>
         /// Gets a path to the currently played song.
