@@ -67,8 +67,8 @@ namespace Altatia.Backend.Executors.SongQueues
                 : (ISongQueue) new OrderedQueue(new List<string>(), files, files, weak, repeat);
         }
 
-        /// <seealso cref="ISongQueue.WithSuffle" />
-        public ISongQueue WithSuffle(bool shuffle)
+        /// <seealso cref="ISongQueue.WithShuffle" />
+        public ISongQueue WithShuffle(bool shuffle)
         {
             this.shuffle = shuffle;
             return this;

@@ -61,7 +61,7 @@ namespace Altatia.Backend.Executors.SongQueues
         /// </summary>
         /// <param name="shuffle">Whether to shuffle files.</param>
         /// <returns>New instance of queue based on current with shuffle set.</returns>
-        ISongQueue WithSuffle(bool shuffle);
+        ISongQueue WithShuffle(bool shuffle);
 
         /// <summary>
         ///     Creates new queue from queue being modified and "from" argument with repeat state set.

@@ -125,8 +125,8 @@ namespace Altatia.Backend.Executors.SongQueues
             return new OrderedQueue(new List<string>(), files, files, weak, repeat);
         }
 
-        /// <seealso cref="ISongQueue.WithSuffle" />
-        public ISongQueue WithSuffle(bool shuffle)
+        /// <seealso cref="ISongQueue.WithShuffle" />
+        public ISongQueue WithShuffle(bool shuffle)
         {
             return shuffle ? new RandomQueue(history, actual, enqueued, weak, repeat, true) : (ISongQueue) this;
         }

@@ -142,8 +142,8 @@ namespace Altatia.Backend.Executors.SongQueues
             return new RandomQueue(new List<string>(), files, files, weak, repeat, weak);
         }
 
-        /// <seealso cref="ISongQueue.WithSuffle" />
-        public ISongQueue WithSuffle(bool shuffle)
+        /// <seealso cref="ISongQueue.WithShuffle" />
+        public ISongQueue WithShuffle(bool shuffle)
         {
             if (shuffle)
             {
