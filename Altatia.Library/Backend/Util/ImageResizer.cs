@@ -17,8 +17,7 @@ namespace Altatia.Backend.Util {
             }
             Bitmap bitmap = (Bitmap) image;
             if (bitmap.Width <= size * dpiX / DEFAULT_DPI && bitmap.Height <= size * dpiY / DEFAULT_DPI) return bitmap;
-            Bitmap resized = Resize(bitmap, size, dpiX, dpiY);
-            return resized;
+            return Resize(bitmap, size, dpiX, dpiY);
         }
 
         private static Bitmap Resize(Image image, int size, float dpiX, float dpiY) {

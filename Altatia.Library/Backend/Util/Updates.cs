@@ -14,8 +14,7 @@ namespace Altatia.Backend.Util {
         public static string CurrentVersion {
             get {
                 string path = (Assembly.GetEntryAssembly() ?? typeof(Updates).Assembly).Location;
-                string version = FileVersionInfo.GetVersionInfo(path).ProductVersion;
-                return version;
+                return FileVersionInfo.GetVersionInfo(path).ProductVersion;
             }
         }
 
