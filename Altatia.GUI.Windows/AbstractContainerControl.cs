@@ -379,17 +379,17 @@ namespace Altatia.GUI {
             var item = new MenuItem();
             item.Header = Toolkit.IsAtLeastWindows8 ? text : " " + text;
             menu.Items.Add(item);
-            return new ConextSubMenuAdapter(item.Items);
+            return new ContextSubMenuAdapter(item.Items);
         }
 
         public void Open() {
             parent.ContextMenu = menu;
         }
 
-        private sealed class ConextSubMenuAdapter : IContextSubMenu {
+        private sealed class ContextSubMenuAdapter : IContextSubMenu {
             private readonly ItemCollection items;
 
-            internal ConextSubMenuAdapter(ItemCollection items) {
+            internal ContextSubMenuAdapter(ItemCollection items) {
                 this.items = items;
             }
 
