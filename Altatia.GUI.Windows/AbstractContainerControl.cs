@@ -309,11 +309,11 @@ namespace Altatia.GUI {
                 Element.FocusVisualStyle = null;
                 Element.Focusable = true;
 
-                Element.PreviewMouseLeftButtonDown += (e, sender) => {
+                Element.PreviewMouseLeftButtonDown += (sender, e) => {
                     Element.Focus();
                 };
 
-                Element.PreviewMouseRightButtonDown += (e, sender) => {
+                Element.PreviewMouseRightButtonDown += (sender, e) => {
                     Element.Focus();
                 };
             }
