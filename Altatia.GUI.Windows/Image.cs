@@ -159,7 +159,7 @@ namespace Altatia.GUI
           }
           else
           {
-            Logger.Error( "Unsupported image source type: {}", new object[] { input.GetType() } );
+            Logger.Error( "Unsupported image source type: {}", input.GetType() );
           }
         }
       }
