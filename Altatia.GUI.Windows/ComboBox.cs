@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Windows.Controls;
 using Altatia.GUI.Events;
@@ -50,7 +49,7 @@ namespace Altatia.GUI
       set
       {
         object selected = Element.SelectedValue;
-        Element.ItemsSource = (IEnumerable)value;
+        Element.ItemsSource = value;
         Element.SelectedValue = selected;
       }
     }
