@@ -1,6 +1,6 @@
 namespace Altatia.GUI
 {
-    internal sealed class Panel : AbstractPanel, IPanel, IContainerControl, IContainer, IControl
+    internal sealed class Panel : AbstractPanel, IPanel
     {
         internal Panel(CustomDrawableCanvas parent) : base(parent)
         {
