@@ -140,9 +140,9 @@ namespace Altatia.GUI
 
         internal static HwndSourceHook ActivateCustomPreviewThumbnail(System.Windows.Window window, CustomDrawableCanvas previewControl, Action resized)
         {
-            HwndSourceHook hook = (IntPtr handle, int msg, IntPtr parameter, IntPtr param, ref bool handled) =>
+            HwndSourceHook hook = (IntPtr handle, int msg, IntPtr wParam, IntPtr lParam, ref bool handled) =>
             {
-                handled = Toolkit.HandleWndProcMessages(handle, msg, param, window, previewControl, resized);
+                handled = Toolkit.HandleWndProcMessages(handle, msg, lParam, window, previewControl, resized);
                 return IntPtr.Zero;
             };
 
@@ -275,12 +275,12 @@ namespace Altatia.GUI
             return brush != null ? Toolkit.ToRGBA(brush.Color) : 0;
         }
 
-        private static bool HandleWndProcMessages(IntPtr handle, int message, IntPtr parameter, System.Windows.Window window, CustomDrawableCanvas previewControl, Action resized)
+        private static bool HandleWndProcMessages(IntPtr handle, int message, IntPtr lParam, System.Windows.Window window, CustomDrawableCanvas previewControl, Action resized)
         {
             if (message == WM_DWMSENDICONICTHUMBNAIL)
             {
-                int width = parameter.ToInt32() >> 16;
-                int height = parameter.ToInt32() & 0xFFFF;
+                int width = lParam.ToInt32() >> 16;
+                int height = lParam.ToInt32() & 0xFFFF;
 
                 if (previewControl.Width != width || previewControl.Height != height)
                 {
