@@ -169,7 +169,7 @@ namespace Altatia.GUI
 
         internal static void DeactivateCustomPreviewThumbnail(System.Windows.Window window, HwndSourceHook hook)
         {
-            Action disabledHook = () =>
+            Action deactivateHook = () =>
             {
                 HwndSource source = PresentationSource.FromVisual(window) as HwndSource;
                 int false_value = 0x0;
@@ -180,11 +180,11 @@ namespace Altatia.GUI
 
             if (window.IsLoaded)
             {
-                disabledHook();
+                deactivateHook();
             }
             else
             {
-                window.Loaded += (object sender, RoutedEventArgs e) => disabledHook();
+                window.Loaded += (object sender, RoutedEventArgs e) => deactivateHook();
             }
         }
 
