@@ -33,7 +33,7 @@ namespace Altatia.GUI
         [DllImport("dwmapi.dll", PreserveSig = false)]
         private static extern int DwmInvalidateIconicBitmaps(IntPtr hwnd);
         [DllImport("Shell32.dll")]
-        private static extern int SHGetStockIconInfo(SHSTOCKICONID iconId, SHGSI flsgs, ref SHSTOCKICONINFO iconInfo);
+        private static extern int SHGetStockIconInfo(SHSTOCKICONID iconId, SHGSI flags, ref SHSTOCKICONINFO iconInfo);
         [DllImport("user32.dll")]
         private static extern bool DestroyIcon(IntPtr handle);
         [DllImport("user32.dll")]
