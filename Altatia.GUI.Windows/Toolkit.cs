@@ -219,8 +219,8 @@ namespace Altatia.GUI
         {
             HwndSource source = PresentationSource.FromVisual(window) as HwndSource;
             IntPtr hwnd = source.Handle;
-            UInt32 dwNewLong = (uint)GetWindowLong(hwnd, GWL_EXSTYLE);
-            SetWindowLong(hwnd, GWL_EXSTYLE, dwNewLong | WS_EX_LAYERED | WS_EX_TRANSPARENT);
+            UInt32 exStyle = (uint)GetWindowLong(hwnd, GWL_EXSTYLE);
+            SetWindowLong(hwnd, GWL_EXSTYLE, exStyle | WS_EX_LAYERED | WS_EX_TRANSPARENT);
         }
 
         internal static void FireEvent(Action handler)
