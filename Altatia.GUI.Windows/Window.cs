@@ -321,9 +321,9 @@ namespace Altatia.GUI
 
         public void RegisterMediaAction(MediaKey key, Action action)
         {
-            var counted = mediaActions.Count == 0;
+            var wasEmpty = mediaActions.Count == 0;
             mediaActions.Insert(key, action);
-            if (counted && mediaActions.Count > 0)
+            if (wasEmpty && mediaActions.Count > 0)
             {
                 if (window.IsLoaded)
                 {
@@ -334,9 +334,9 @@ namespace Altatia.GUI
 
         public void UnregisterMediaAction(Action action)
         {
-            var counted = mediaActions.Count > 0;
+            var hadActions = mediaActions.Count > 0;
             mediaActions.Remove(action);
-            if (counted && mediaActions.Count == 0)
+            if (hadActions && mediaActions.Count == 0)
             {
                 if (window.IsLoaded)
                 {
