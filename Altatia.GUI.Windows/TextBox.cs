@@ -49,19 +49,19 @@ namespace Altatia.GUI
                 {
                     if (this.popup == null)
                     {
-                        Setter eventSetter = new Setter();
-                        eventSetter.Property = ListBoxItem.IsSelectedProperty;
-                        eventSetter.Value = true;
+                        Setter setter = new Setter();
+                        setter.Property = ListBoxItem.IsSelectedProperty;
+                        setter.Value = true;
 
-                        Trigger eventTrigger = new Trigger();
-                        eventTrigger.Property = UIElement.IsMouseOverProperty;
-                        eventTrigger.Value = true;
-                        eventTrigger.Setters.Add(eventSetter);
+                        Trigger trigger = new Trigger();
+                        trigger.Property = UIElement.IsMouseOverProperty;
+                        trigger.Value = true;
+                        trigger.Setters.Add(setter);
 
                         Style style = new Style(typeof(ListBoxItem));
                         style.Resources[SystemColors.ControlBrushKey] = SystemColors.HighlightBrush;
                         style.Resources[SystemColors.InactiveSelectionHighlightBrushKey] = SystemColors.HighlightBrush;
-                        style.Triggers.Add(eventTrigger);
+                        style.Triggers.Add(trigger);
 
                         this.listBox = new ListBox();
                         this.listBox.FontSize = this.Element.FontSize;
