@@ -109,7 +109,7 @@ namespace Altatia.GUI
 
         internal static ImageSource GetDrawingSource(IRenderer renderer, int width, int height)
         {
-            if (IsCachable(renderer.GetType()))
+            if (IsCacheable(renderer.GetType()))
             {
                 var key = Tuple.Create(renderer, width, height);
                 DrawingImage image;
@@ -126,7 +126,7 @@ namespace Altatia.GUI
             }
         }
 
-        private static bool IsCachable(Type type)
+        private static bool IsCacheable(Type type)
         {
             var interfaces = type.GetInterfaces();
             foreach (var i in interfaces)
