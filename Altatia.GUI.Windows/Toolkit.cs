@@ -33,7 +33,7 @@ namespace Altatia.GUI
         [DllImport("dwmapi.dll", PreserveSig = false)]
         private static extern int DwmInvalidateIconicBitmaps(IntPtr hwnd);
         [DllImport("Shell32.dll")]
-        private static extern int SHGetStockIconInfo(SHSTOCKICONID iconId, SHGSI flsgs, ref SHSTOCKICONINFO iconInfo);
+        private static extern int SHGetStockIconInfo(SHSTOCKICONID iconId, SHGSI flags, ref SHSTOCKICONINFO iconInfo);
         [DllImport("user32.dll")]
         private static extern bool DestroyIcon(IntPtr handle);
         [DllImport("user32.dll")]
@@ -140,9 +140,9 @@ namespace Altatia.GUI
 
         internal static HwndSourceHook ActivateCustomPreviewThumbnail(System.Windows.Window window, CustomDrawableCanvas previewControl, Action resized)
         {
-            HwndSourceHook hook = (IntPtr handle, int msg, IntPtr parameter, IntPtr param, ref bool handled) =>
+            HwndSourceHook hook = (IntPtr handle, int msg, IntPtr wParam, IntPtr lParam, ref bool handled) =>
             {
-                handled = Toolkit.HandleWndProcMessages(handle, msg, param, window, previewControl, resized);
+                handled = Toolkit.HandleWndProcMessages(handle, msg, lParam, window, previewControl, resized);
                 return IntPtr.Zero;
             };
 
@@ -169,7 +169,7 @@ namespace Altatia.GUI
 
         internal static void DeactivateCustomPreviewThumbnail(System.Windows.Window window, HwndSourceHook hook)
         {
-            Action disabledHook = () =>
+            Action deactivateHook = () =>
             {
                 HwndSource source = PresentationSource.FromVisual(window) as HwndSource;
                 int false_value = 0x0;
@@ -180,11 +180,11 @@ namespace Altatia.GUI
 
             if (window.IsLoaded)
             {
-                disabledHook();
+                deactivateHook();
             }
             else
             {
-                window.Loaded += (object sender, RoutedEventArgs e) => disabledHook();
+                window.Loaded += (object sender, RoutedEventArgs e) => deactivateHook();
             }
         }
 
@@ -219,8 +219,8 @@ namespace Altatia.GUI
         {
             HwndSource source = PresentationSource.FromVisual(window) as HwndSource;
             IntPtr hwnd = source.Handle;
-            UInt32 dwNewLong = (uint)GetWindowLong(hwnd, GWL_EXSTYLE);
-            SetWindowLong(hwnd, GWL_EXSTYLE, dwNewLong | WS_EX_LAYERED | WS_EX_TRANSPARENT);
+            UInt32 exStyle = (uint)GetWindowLong(hwnd, GWL_EXSTYLE);
+            SetWindowLong(hwnd, GWL_EXSTYLE, exStyle | WS_EX_LAYERED | WS_EX_TRANSPARENT);
         }
 
         internal static void FireEvent(Action handler)
@@ -275,12 +275,12 @@ namespace Altatia.GUI
             return brush != null ? Toolkit.ToRGBA(brush.Color) : 0;
         }
 
-        private static bool HandleWndProcMessages(IntPtr handle, int message, IntPtr parameter, System.Windows.Window window, CustomDrawableCanvas previewControl, Action resized)
+        private static bool HandleWndProcMessages(IntPtr handle, int message, IntPtr lParam, System.Windows.Window window, CustomDrawableCanvas previewControl, Action resized)
         {
             if (message == WM_DWMSENDICONICTHUMBNAIL)
             {
-                int width = parameter.ToInt32() >> 16;
-                int height = parameter.ToInt32() & 0xFFFF;
+                int width = lParam.ToInt32() >> 16;
+                int height = lParam.ToInt32() & 0xFFFF;
 
                 if (previewControl.Width != width || previewControl.Height != height)
                 {
