@@ -12,7 +12,7 @@ namespace Altatia.Model.Search
         internal SearchIndex()
         {
             dictionary = new SortedList<string, ISet<T>>(StringComparer.Ordinal);
-            reversed = new Dictionary<T, ISet<string>>(IdenitityComparer<T>.Instance);
+            reversed = new Dictionary<T, ISet<string>>(IdentityComparer<T>.Instance);
         }
 
         internal void Add(T element, string text)
@@ -46,7 +46,7 @@ namespace Altatia.Model.Search
             ISet<T> result = null;
             foreach (string token in Tokenizer.Parse(text))
             {
-                ISet<T> elements = new HashSet<T>(IdenitityComparer<T>.Instance);
+                ISet<T> elements = new HashSet<T>(IdentityComparer<T>.Instance);
                 int startIndex = FindStartIndex(token);
                 for (int i = startIndex; i < dictionary.Count && dictionary.Keys[i].StartsWith(token, StringComparison.Ordinal); i++)
                     foreach (T element in dictionary.Values[i])
@@ -80,7 +80,7 @@ namespace Altatia.Model.Search
         {
             if (!dictionary.TryGetValue(key, out ISet<T> ret))
             {
-                ret = new HashSet<T>(IdenitityComparer<T>.Instance);
+                ret = new HashSet<T>(IdentityComparer<T>.Instance);
                 dictionary.Add(key, ret);
             }
             return ret;
@@ -123,11 +123,11 @@ namespace Altatia.Model.Search
         }
     }
 
-    internal sealed class IdenitityComparer<T> : IEqualityComparer<T>
+    internal sealed class IdentityComparer<T> : IEqualityComparer<T>
     {
-        internal static IdenitityComparer<T> Instance
+        internal static IdentityComparer<T> Instance
         {
-            get { return IdenitityComparer<T>.instance; }
+            get { return IdentityComparer<T>.instance; }
         }
 
         public bool Equals(T x, T y)
@@ -140,8 +140,8 @@ namespace Altatia.Model.Search
             return RuntimeHelpers.GetHashCode(obj);
         }
 
-        private static readonly IdenitityComparer<T> instance = new IdenitityComparer<T>();
+        private static readonly IdentityComparer<T> instance = new IdentityComparer<T>();
 
-        private IdenitityComparer() { }
+        private IdentityComparer() { }
     }
 }
