@@ -7,7 +7,7 @@ namespace Altatia.Frontend.Composites {
 	/// A basic navigation button.
 	/// </summary>
 	internal abstract class AbstractButton {
-		internal AbstractButton(IContainerControl parent, IRedyableRenderer icon, string text) {
+		internal AbstractButton(IContainerControl parent, IRedyeableRenderer icon, string text) {
 			this.selection = parent.CreateImage();
 			this.selection.Source = new SelectionRenderer();
 			this.selection.IsVisible = false;
@@ -112,11 +112,11 @@ namespace Altatia.Frontend.Composites {
 		/// </summary>
 		private void UpdateStyle() {
 			// BACK
-			this.selection.Source = (this.selection.Source as IRedyableRenderer).Redye((this.selected || this.dragged) ? 0x79BC49FFu : 0xEFEFEFFFu);
+			this.selection.Source = (this.selection.Source as IRedyeableRenderer).Redye((this.selected || this.dragged) ? 0x79BC49FFu : 0xEFEFEFFFu);
 			this.selection.IsVisible = this.hovered || this.selected || this.dragged;
 
 			// ICON
-			this.image.Source = (this.image.Source as IRedyableRenderer).Redye((this.selected || this.dragged) ? 0x375621FFu : 0x333333FFu);
+			this.image.Source = (this.image.Source as IRedyeableRenderer).Redye((this.selected || this.dragged) ? 0x375621FFu : 0x333333FFu);
 
 			// TEXT
 			this.label.Bold = this.selected || this.dragged;

@@ -12,7 +12,7 @@ namespace Altatia.Frontend.Composites {
 		/// <param name="parent">A parent container control.</param>
 		/// <param name="icon">An icon.</param>
 		/// <param name="text">A text.</param>
-		protected AbstractNavigationButton(IContainerControl parent, IRedyableRenderer icon, string text) : base(parent, icon, text) {
+		protected AbstractNavigationButton(IContainerControl parent, IRedyeableRenderer icon, string text) : base(parent, icon, text) {
 		}
 
 		/// <summary>

@@ -94,7 +94,7 @@ namespace Altatia.Frontend.Composites {
 		}
 		
 		private void UpdateStyle() {
-			selection.Source = (selection.Source as IRedyableRenderer).Redye(selected ? 0x79bc49ffu : 0xefefefffu);
+			selection.Source = (selection.Source as IRedyeableRenderer).Redye(selected ? 0x79bc49ffu : 0xefefefffu);
 			selection.IsVisible = selected || hovered;
 			nameLabel.Bold = selected;
 			nameLabel.Color = (uint) (selected ? 0x375621ff : 0x333333ff);

@@ -11,12 +11,12 @@ namespace Altatia.Frontend.Composites {
 		private readonly IImage image;
 
 		private bool activated;
-		private IRedyableRenderer background;
-		private IRedyableRenderer foreground;
+		private IRedyeableRenderer background;
+		private IRedyeableRenderer foreground;
 		
 		internal ImageToggle(IContainerControl parent, SvgParser icon, bool activated) : this(parent, icon.Create(0x6e6e6eff), activated) {}
 	
-		internal ImageToggle(IContainerControl parent, IRedyableRenderer icon, bool activated) {
+		internal ImageToggle(IContainerControl parent, IRedyeableRenderer icon, bool activated) {
 			this.activated = activated;
 			this.background = new SelectionRenderer(activated ? 0x79bc49ffu : 0xdfdfdfffu);
 			this.foreground = icon.Redye(activated ? 0x375621ffu : 0x6e6e6effu);

@@ -8,7 +8,7 @@ namespace Altatia.Frontend.Composites
     {
         private int droppedCount;
 
-        internal NavigationButton(IContainerControl parent, IRedyableRenderer icon, string text) : base(parent, icon, text)
+        internal NavigationButton(IContainerControl parent, IRedyeableRenderer icon, string text) : base(parent, icon, text)
         {
             droppedCount = 0;
         }

@@ -14,7 +14,7 @@ namespace Altatia.Frontend.Composites {
 		
 		private DateTime? timeout = null;
 		
-		internal NavigationInlineEditor(IWindow window, IContainerControl parent, IRedyableRenderer icon, string text, Func<string, bool> validate) : base(parent, icon, text) {
+		internal NavigationInlineEditor(IWindow window, IContainerControl parent, IRedyeableRenderer icon, string text, Func<string, bool> validate) : base(parent, icon, text) {
 			Label.IsVisible = false;
 			textBox = Panel.CreateTextBox();
 			textBox.Text = text;

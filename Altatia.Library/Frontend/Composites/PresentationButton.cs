@@ -5,7 +5,7 @@ namespace Altatia.Frontend.Composites
 {
     internal sealed class PresentationButton : AbstractButton
     {
-        internal PresentationButton(IContainerControl parent, IRedyableRenderer icon, string text) : base(parent, icon, text) { }
+        internal PresentationButton(IContainerControl parent, IRedyeableRenderer icon, string text) : base(parent, icon, text) { }
 
         internal int Left => Panel.Left;
 

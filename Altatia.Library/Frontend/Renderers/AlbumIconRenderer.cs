@@ -4,10 +4,10 @@ namespace Altatia.Frontend.Renderers {
     /// <summary>
     /// The icon of the albums: a disc.
     /// </summary>
-    internal sealed class AlbumIconRenderer : AbstractColorRenderer<AlbumIconRenderer>, IRedyableRenderer {
+    internal sealed class AlbumIconRenderer : AbstractColorRenderer<AlbumIconRenderer>, IRedyeableRenderer {
         public AlbumIconRenderer(uint color) : base(color) { }
 
-        public IRedyableRenderer Redye(uint color) {
+        public IRedyeableRenderer Redye(uint color) {
             return new AlbumIconRenderer(color);
         }
 

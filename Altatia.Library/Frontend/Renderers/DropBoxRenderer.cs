@@ -1,7 +1,7 @@
 using Altatia.GUI.Graphics;
 
 namespace Altatia.Frontend.Renderers {
-    internal sealed class DropBoxRenderer: IRedyableRenderer {
+    internal sealed class DropBoxRenderer: IRedyeableRenderer {
         private readonly uint color;
         private readonly int width;
         private readonly int height;
@@ -12,7 +12,7 @@ namespace Altatia.Frontend.Renderers {
             this.height = height;
         }
 
-        public IRedyableRenderer Redye(uint color) {
+        public IRedyeableRenderer Redye(uint color) {
             return new DropBoxRenderer(color, width, height);
         }
 

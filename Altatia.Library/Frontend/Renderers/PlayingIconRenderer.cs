@@ -4,10 +4,10 @@ namespace Altatia.Frontend.Renderers {
     /// <summary>
     /// The icon of the playing queue: the bars of a level meter.
     /// </summary>
-    internal sealed class PlayingIconRenderer : AbstractColorRenderer<PlayingIconRenderer>, IRedyableRenderer {
+    internal sealed class PlayingIconRenderer : AbstractColorRenderer<PlayingIconRenderer>, IRedyeableRenderer {
         public PlayingIconRenderer(uint color) : base(color) { }
 
-        public IRedyableRenderer Redye(uint color) {
+        public IRedyeableRenderer Redye(uint color) {
             return new PlayingIconRenderer(color);
         }
 

@@ -4,10 +4,10 @@ namespace Altatia.Frontend.Renderers {
     /// <summary>
     /// The icon of a playlist: lines of a list and a play mark.
     /// </summary>
-    internal sealed class PlaylistIconRenderer : AbstractColorRenderer<PlaylistIconRenderer>, IRedyableRenderer {
+    internal sealed class PlaylistIconRenderer : AbstractColorRenderer<PlaylistIconRenderer>, IRedyeableRenderer {
         public PlaylistIconRenderer(uint color) : base(color) { }
 
-        public IRedyableRenderer Redye(uint color) {
+        public IRedyeableRenderer Redye(uint color) {
             return new PlaylistIconRenderer(color);
         }
 

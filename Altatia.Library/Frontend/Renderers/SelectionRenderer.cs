@@ -4,12 +4,12 @@ namespace Altatia.Frontend.Renderers {
     /// <summary>
     /// A rounded rectangle filling the drawing: the frame behind a selected or hovered item.
     /// </summary>
-    internal sealed class SelectionRenderer : AbstractColorRenderer<SelectionRenderer>, IRedyableRenderer {
+    internal sealed class SelectionRenderer : AbstractColorRenderer<SelectionRenderer>, IRedyeableRenderer {
         public SelectionRenderer() : base(Colors.ColorfulBackground) { }
 
         public SelectionRenderer(uint color) : base(color) { }
 
-        public IRedyableRenderer Redye(uint color) {
+        public IRedyeableRenderer Redye(uint color) {
             return new SelectionRenderer(color);
         }
 

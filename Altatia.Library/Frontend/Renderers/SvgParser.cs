@@ -90,7 +90,7 @@ namespace Altatia.Frontend.Renderers
 			}
 		}
 
-		sealed class SvgRenderer : IRedyableRenderer, IRenderer
+		sealed class SvgRenderer : IRedyeableRenderer, IRenderer
 		{
 			private readonly IList<SvgGeometry> geometries;
 			private readonly uint defaultColor;
@@ -101,7 +101,7 @@ namespace Altatia.Frontend.Renderers
 				this.defaultColor = defaultColor;
 			}
 
-			public IRedyableRenderer Redye(uint color)
+			public IRedyeableRenderer Redye(uint color)
 			{
 				return new SvgRenderer(this.geometries, color);
 			}
@@ -160,7 +160,7 @@ namespace Altatia.Frontend.Renderers
 			}
 		}
 
-		internal IRedyableRenderer Create(uint defaultColor)
+		internal IRedyeableRenderer Create(uint defaultColor)
 		{
 			return new SvgRenderer(this.geometries, defaultColor);
 		}

@@ -4,10 +4,10 @@ namespace Altatia.Frontend.Renderers {
     /// <summary>
     /// The icon of the tracks: three lines of a list.
     /// </summary>
-    internal sealed class TracksIconRenderer : AbstractColorRenderer<TracksIconRenderer>, IRedyableRenderer {
+    internal sealed class TracksIconRenderer : AbstractColorRenderer<TracksIconRenderer>, IRedyeableRenderer {
         public TracksIconRenderer(uint color) : base(color) { }
 
-        public IRedyableRenderer Redye(uint color) {
+        public IRedyeableRenderer Redye(uint color) {
             return new TracksIconRenderer(color);
         }
 

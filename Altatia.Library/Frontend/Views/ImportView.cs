@@ -14,7 +14,7 @@ namespace Altatia.Frontend.Views
 		private readonly IImage dropBox;
 
 		private readonly Language language = new Language("Import");
-		private readonly IRedyableRenderer dropBoxRenderer = new DropBoxRenderer(0xcfcfcfff, 9, 3);
+		private readonly IRedyeableRenderer dropBoxRenderer = new DropBoxRenderer(0xcfcfcfff, 9, 3);
 
 		internal ImportView(Application application)
 			: base(application, application.Window.CreatePanel())

@@ -12,7 +12,7 @@ using Altatia.Model;
 namespace Altatia.Frontend.Editor.Tabs {
 	internal sealed class AlbumTab : AbstractTabComposite {
 		private static readonly IRenderer defaultCoverRenderer = new DefaultCoverRenderer(0x6e6e6eff, 0xdfdfdfff);
-		private static readonly IRedyableRenderer dropBoxRenderer = new DropBoxRenderer(0xcfcfcfff, 9, 3);
+		private static readonly IRedyeableRenderer dropBoxRenderer = new DropBoxRenderer(0xcfcfcfff, 9, 3);
 
 		private readonly Album album;
 		private readonly SongsChangesStorage songs;
