@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using Altatia.GUI;
 
 namespace Altatia.Frontend.Selection {
@@ -181,22 +180,18 @@ namespace Altatia.Frontend.Selection {
         }
 
         private IList<TValue> GetSortedElements() {
-            Stopwatch sw = Stopwatch.StartNew();
-            try {
-                if (sorted == null) {
-                    sorted = new List<TValue>(controls.Keys);
-                    sorted.Sort(comparer);
-                } else {
-                    for (int i = 1; i < sorted.Count; i++) {
-                        if (comparer.Compare(sorted[i - 1], sorted[i]) > 0) {
-                            sorted.Sort(comparer);
-                            break;
-                        }
+            if (sorted == null) {
+                sorted = new List<TValue>(controls.Keys);
+                sorted.Sort(comparer);
+            } else {
+                for (int i = 1; i < sorted.Count; i++) {
+                    if (comparer.Compare(sorted[i - 1], sorted[i]) > 0) {
+                        sorted.Sort(comparer);
+                        break;
                     }
                 }
-                return sorted;
-            } finally {
             }
+            return sorted;
         }
     }
 }
