@@ -142,23 +142,23 @@ namespace Altatia.Frontend.Selection {
                 int x = last == null ? 0 : elems.IndexOf(last);
                 int y = elems.IndexOf(value);
                 if (x > y) {
-                    int wTemp = x;
+                    int swap = x;
                     x = y;
-                    y = wTemp;
+                    y = swap;
                 }
                 for (int j = x; j <= y; j++) {
                     TValue v = elems[j];
                     selected.Add(v);
-                    TControl control2 = controls[v];
-                    if (control2 != null) {
-                        control2.IsSelected = true;
+                    TControl rangeControl = controls[v];
+                    if (rangeControl != null) {
+                        rangeControl.IsSelected = true;
                     }
                 }
             } else {
                 foreach (TValue val in selected) {
-                    TControl control3 = controls[val];
-                    if (control3 != null) {
-                        control3.IsSelected = false;
+                    TControl selectedControl = controls[val];
+                    if (selectedControl != null) {
+                        selectedControl.IsSelected = false;
                     }
                 }
                 control.IsSelected = true;
