@@ -193,12 +193,12 @@ namespace Altatia.Frontend.Selection
             this.SelectionChanged?.Invoke(this.selected);
         }
 
-        private void ShowContextMenu(V value, C control, Action perform)
+        private void ShowContextMenu(V value, C control, Action rightClicked)
         {
             if (this.selected.Contains(value))
                 this.SelectionRightClicked?.Invoke();
             else
-                perform();
+                rightClicked();
         }
     }
 }
