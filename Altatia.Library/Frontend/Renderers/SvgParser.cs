@@ -12,7 +12,7 @@ namespace Altatia.Frontend.Renderers
 	/// <summary>
 	/// This class parses the specified SVG format file from the assembly resource and
 	/// converts it into commands for the low level GUI API drawing engine.
-	/// The SVG format is way to complext to support it at all, so this parser supports
+	/// The SVG format is way too complex to support it at all, so this parser supports
 	/// only the bare minimum which is used by the application.
 	/// </summary>
 	internal sealed class SvgParser
