@@ -44,7 +44,7 @@ namespace Altatia.Model
 
         internal void Add(Song song)
         {
-            bool updated = false;
+            bool inserted = false;
             if (song.Track != null)
             {
                 for (int i = 0; i < songs.Count; i++)
@@ -52,12 +52,12 @@ namespace Altatia.Model
                     if (songs[i].Track == null || song.Track < songs[i].Track)
                     {
                         songs.Insert(i, song);
-                        updated = true;
+                        inserted = true;
                         break;
                     }
                 }
             }
-            if (!updated)
+            if (!inserted)
                 songs.Add(song);
 
             if (commonPath == null || !string.Equals(commonPath, Paths.GetParentPath(song.Path), StringComparison.Ordinal))
