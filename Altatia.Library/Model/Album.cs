@@ -152,29 +152,27 @@ namespace Altatia.Model
 
         private void Update(List<string> target, Func<Song, IEnumerable<string>> mapper)
         {
+            target.Clear();
+            int total = 0;
+            IDictionary<string, int> counts = new Dictionary<string, int>();
+            foreach (Disc disc in discs)
             {
-                target.Clear();
-                int total = 0;
-                IDictionary<string, int> counts = new Dictionary<string, int>();
-                foreach (Disc disc in discs)
+                foreach (Song song in disc.Songs)
                 {
-                    foreach (Song song in disc.Songs)
+                    foreach (string item in mapper(song))
                     {
-                        foreach (string item in mapper(song))
-                        {
-                            total++;
-                            if (counts.ContainsKey(item))
-                                counts[item]++;
-                            else
-                                counts[item] = 1;
-                        }
+                        total++;
+                        if (counts.ContainsKey(item))
+                            counts[item]++;
+                        else
+                            counts[item] = 1;
                     }
                 }
-                foreach (KeyValuePair<string, int> kvp in counts)
-                    if (kvp.Value >= total / 2)
-                        target.Add(kvp.Key);
-                target.Sort((a, b) => counts[b].CompareTo(counts[a]));
             }
+            foreach (KeyValuePair<string, int> kvp in counts)
+                if (kvp.Value >= total / 2)
+                    target.Add(kvp.Key);
+            target.Sort((a, b) => counts[b].CompareTo(counts[a]));
         }
 
         private void UpdateCommonPath()
