@@ -10,7 +10,7 @@ namespace Altatia.Model
         {
             char separator = System.IO.Path.DirectorySeparatorChar;
             int index = path.LastIndexOf(separator);
-            return index > 0 && index != -1 ? path.Substring(0, index) : null;
+            return index > 0 ? path.Substring(0, index) : null;
         }
 
         public static string GetCommonPath<T>(IList<T> elements, Func<T, string> getter)
