@@ -51,14 +51,14 @@ namespace Altatia
 
             try
             {
-                Boolean alreadyInstanced;
+                Boolean createdNew;
 
-                var mu = new Mutex(true, MUTEX_NAME, out alreadyInstanced);
+                var mutex = new Mutex(true, MUTEX_NAME, out createdNew);
 
-                if (alreadyInstanced || !BringToForeground())
+                if (createdNew || !BringToForeground())
                     new Application(toolkit, profileDirectory);
 
-                GC.KeepAlive(mu);
+                GC.KeepAlive(mutex);
             }
             catch (Exception ex)
             {
