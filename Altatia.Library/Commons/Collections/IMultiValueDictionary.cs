@@ -36,10 +36,10 @@ namespace Altatia.Commons.Collections
         /// Gets an <see cref="System.Collections.Generic.IEnumerable{TValue}"/> that represents
         /// the collection of all values mapped to all given keys in the multi value dictionary.
         /// </summary>
-        /// <param name="key">Keys to the values collection of which to retrieve.</param>
+        /// <param name="keys">Keys to the values collection of which to retrieve.</param>
         /// <returns>An <see cref="System.Collections.Generic.IEnumerable{TValue}"/> that represents
         /// all values mapped to the given keys in the multi value dictionary.</returns>
-        IEnumerable<TValue> this[IEnumerable<TKey> key] { get; }
+        IEnumerable<TValue> this[IEnumerable<TKey> keys] { get; }
 
         /// <summary>
         /// Gets an <see cref="System.Collections.Generic.IEnumerable{T}"/> that represents
