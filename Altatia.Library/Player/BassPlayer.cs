@@ -274,7 +274,7 @@ namespace Altatia.Player
         }
 
         [MethodImpl(MethodImplOptions.Synchronized)]
-        private void FileFinished(int handle, int channel, int data, nint user)
+        private void FileFinished(int handle, int channel, int data, IntPtr user)
         {
             if (channel != stream)
             {
