@@ -26,7 +26,7 @@ namespace Altatia.Frontend.Views
 		private ImageButton close;
 		private IImage      cover;
 		private ILabel      name;
-		private ILabel      aritist;
+		private ILabel      artist;
 		private TextButton  play;
 		private ILabel      splitter;
 		private TextButton  enqueue;
@@ -79,9 +79,9 @@ namespace Altatia.Frontend.Views
 
 				if (album.Artists.Count > 0)
 				{
-					aritist = scrollPanel.CreateLabel();
-					aritist.Color = 0x6E6E6EFF;
-					aritist.Text = Formatter.Combine(album.Artists);
+					artist = scrollPanel.CreateLabel();
+					artist.Color = 0x6E6E6EFF;
+					artist.Text = Formatter.Combine(album.Artists);
 				}
 
 				play = new TextButton(scrollPanel, Language["Play"]);
@@ -146,14 +146,14 @@ namespace Altatia.Frontend.Views
 
 					if (updatedAlbum.Artists.Count > 0)
 					{
-						if (aritist == null) { aritist = scrollPanel.CreateLabel(); aritist.Color = 0x6E6E6EFF; }
+						if (artist == null) { artist = scrollPanel.CreateLabel(); artist.Color = 0x6E6E6EFF; }
 
-						aritist.Text = Formatter.Combine(updatedAlbum.Artists);
+						artist.Text = Formatter.Combine(updatedAlbum.Artists);
 					}
-					else if (aritist != null)
+					else if (artist != null)
 					{
-						aritist.Dispose();
-						aritist = null;
+						artist.Dispose();
+						artist = null;
 					}
 				}
 			}
@@ -242,17 +242,17 @@ namespace Altatia.Frontend.Views
 				name.MaximumWidth = close.Left - cover.Right - 16 - 24;
 			}
 
-			if (aritist == null)
+			if (artist == null)
 			{
 				play.Layout(name.Left, name.Bottom + 16);
 			}
 			else
 			{
-				aritist.Left = name.Left;
-				aritist.Top = name.Bottom;
-				aritist.MaximumWidth = name.MaximumWidth;
+				artist.Left = name.Left;
+				artist.Top = name.Bottom;
+				artist.MaximumWidth = name.MaximumWidth;
 
-				play.Layout(aritist.Left, aritist.Bottom + 16);
+				play.Layout(artist.Left, artist.Bottom + 16);
 			}
 
 			splitter.Left = play.Right + Math.Max(8, 10);
