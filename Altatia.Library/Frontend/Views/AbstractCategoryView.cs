@@ -31,7 +31,6 @@ namespace Altatia.Frontend.Views
 
         internal AbstractCategoryView(Application application) : base(application)
         {
-            var watch = System.Diagnostics.Stopwatch.StartNew();
             this.categories = new SortedSet<string>(Comparers.AlphabeticalTexts);
 
             this.groupedAlbums = new SortedMultiValueDictionary<string, Album>(Comparers.AlphabeticalAlbums);

@@ -8,7 +8,6 @@ using Altatia.Logging;
 using Altatia.Model;
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 
 namespace Altatia.Frontend.Views
 {
@@ -171,8 +170,6 @@ namespace Altatia.Frontend.Views
 
 		protected virtual void Play(IList<Song> songs, int start)
 		{
-			Stopwatch timer = Stopwatch.StartNew();
-
 			List<string> filenames = new List<string>();
 			foreach (Song song in songs)
 				filenames.Add(song.Path);
@@ -196,7 +193,6 @@ namespace Altatia.Frontend.Views
 			List<Album> albumList = new List<Album>(albums);
 			List<Song> songList = new List<Song>(songs);
 
-			Stopwatch timer = Stopwatch.StartNew();
 			IList<string> files = ExtractFiles(albums, songs);
 
 			if (songList.Count == 0 && albumList.Count == 1)
@@ -228,7 +224,6 @@ namespace Altatia.Frontend.Views
 			List<Album> albumList = new List<Album>(albums);
 			List<Song> songList = new List<Song>(songs);
 
-			Stopwatch timer = Stopwatch.StartNew();
 			IList<string> files = ExtractFiles(albums, songs);
 
 			if (songList.Count == 0 && albumList.Count == 1)
