@@ -513,7 +513,7 @@ namespace Altatia.Frontend.Views
                         this.songsManager.Add(song, control, () => this.Play(this.songsManager.Values, song));
                     }
 
-                    control.UpdateBackground((uint)(songCountCur % 2 == 0 ? 0xEFEFEFFF : 0xFFFFFFFF));
+                    control.UpdateBackground(songCountCur % 2 == 0 ? 0xEFEFEFFF : 0xFFFFFFFF);
 
                     control.Layout(x, y + yTmp, colWidth, 28);
                     control.IsVisible = true;

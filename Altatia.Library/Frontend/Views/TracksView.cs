@@ -100,25 +100,25 @@ namespace Altatia.Frontend.Views {
         this.titleHeader = new SortableColumnHeader(this.Panel, this.Language["Title"]);
         this.titleHeader.LeftClicked += this.SortByTitle;
       }
-      this.titleHeader.Top = 16 + (int)categoriesHeight + 16;
+      this.titleHeader.Top = 16 + categoriesHeight + 16;
 
       if (this.artistHeader == null) {
         this.artistHeader = new SortableColumnHeader(this.Panel, this.Language["Artist"]);
         this.artistHeader.LeftClicked += this.SortByArtist;
       }
-      this.artistHeader.Top = 16 + (int)categoriesHeight + 16;
+      this.artistHeader.Top = 16 + categoriesHeight + 16;
 
       if (this.albumHeader == null) {
         this.albumHeader = new SortableColumnHeader(this.Panel, this.Language["Album"]);
         this.albumHeader.LeftClicked += this.SortByAlbum;
       }
-      this.albumHeader.Top = 16 + (int)categoriesHeight + 16;
+      this.albumHeader.Top = 16 + categoriesHeight + 16;
 
       if (this.durationHeader == null) {
         this.durationHeader = new SortableColumnHeader(this.Panel, this.Language["Duration"]);
         this.durationHeader.LeftClicked += this.SortByDuration;
       }
-      this.durationHeader.Top = 16 + (int)categoriesHeight + 16;
+      this.durationHeader.Top = 16 + categoriesHeight + 16;
 
       this.songsPanel.Left = songsX;
       this.songsPanel.Top = this.titleHeader.Bottom + 8;
