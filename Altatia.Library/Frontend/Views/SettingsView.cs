@@ -294,7 +294,7 @@ namespace Altatia.Frontend.Views
 			string[] values = this.language["AudiobooksGenres"].Split(',');
 			for (int i = 0; i < values.Length; i++)
 			{
-				values[i] = values[i].ToString()!.Trim();
+				values[i] = values[i].Trim();
 			}
 			return this.language.Format("AudiobooksHint", values);
 		}
