@@ -262,46 +262,46 @@ namespace Altatia.Frontend.Views {
     private int LayoutSongs(int y, int width) {
       int columns = Math.Max(1, width / 750);
       int songSpacing = 28;
-      int columnSpacing = (width - columns * 2 * 24) / columns;
+      int columnWidth = (width - columns * 2 * 24) / columns;
       int x = 24;
       int maxSongHeight = 0;
       int songHeight = 0;
 
       int totalSongs = songsManager.TotalCount;
-      int maxSongsPerColumn = Math.Max(1, (totalSongs + 2) / 3);
-      if (columns > maxSongsPerColumn) {
-        columns = maxSongsPerColumn;
+      int maxColumns = Math.Max(1, (totalSongs + 2) / 3);
+      if (columns > maxColumns) {
+        columns = maxColumns;
       }
-      int song = 0;
+      int row = 0;
       int column = 0;
 
-      foreach (Song Song in songsManager.Values) {
-        SongComposite control = songsManager[Song];
+      foreach (Song song in songsManager.Values) {
+        SongComposite control = songsManager[song];
         if (this.scrollPanel.ScrollPosition <= y + songHeight + songSpacing && this.scrollPanel.ScrollPosition + this.scrollPanel.Height >= y + songHeight) {
           if (control == null) {
-            control = new SongComposite(this.scrollPanel, Song, true);
-            control.DragStarted += (IDragObject obj) => this.Drag(Song, control, obj);
-            this.HandleNewSongComposite(control, Song);
-            songsManager.Add(Song, control, () => this.Play(songsManager.Values, Song));
+            control = new SongComposite(this.scrollPanel, song, true);
+            control.DragStarted += (IDragObject obj) => this.Drag(song, control, obj);
+            this.HandleNewSongComposite(control, song);
+            songsManager.Add(song, control, () => this.Play(songsManager.Values, song));
           }
-          control.UpdateBackground(song % 2 == 0 ? 0xEFEFEFFF : 0xFFFFFFFF);
-          control.Layout(x, y + songHeight, columnSpacing, songSpacing);
+          control.UpdateBackground(row % 2 == 0 ? 0xEFEFEFFF : 0xFFFFFFFF);
+          control.Layout(x, y + songHeight, columnWidth, songSpacing);
           control.IsVisible = true;
         } else if (control != null) {
           control.IsVisible = false;
         }
         songHeight += songSpacing;
-        song++;
+        row++;
 
-        if (song >= 3) {
-          if (song >= totalSongs / columns + (totalSongs % columns > column ? 1 : 0)) {
+        if (row >= 3) {
+          if (row >= totalSongs / columns + (totalSongs % columns > column ? 1 : 0)) {
             if (songHeight > maxSongHeight) {
               maxSongHeight = songHeight;
             }
             songHeight = 0;
-            song = 0;
+            row = 0;
             column++;
-            x += columnSpacing + 48;
+            x += columnWidth + 48;
           }
         }
       }
