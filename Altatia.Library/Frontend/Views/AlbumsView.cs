@@ -98,7 +98,7 @@ namespace Altatia.Frontend.Views
 			int listOverflowWidth = scrollPanel.Width - width;
 			int itemColumns = (width - 24) / widthOuter;
 			int listPaddingHorizontalInner = (width - itemColumns * widthInner) / (itemColumns + 1);
-			int y = 0;
+			int rowHeight = 0;
 			int x = listPaddingHorizontalInner;
 			int listOffsetY = paddingVerticalInner;
 			foreach (Album album in selectionManager.Values)
@@ -106,22 +106,22 @@ namespace Altatia.Frontend.Views
 				if (x + widthInner + listPaddingHorizontalInner > width)
 				{
 					x = listPaddingHorizontalInner;
-					listOffsetY += y + paddingVerticalInner;
-					y = 0;
+					listOffsetY += rowHeight + paddingVerticalInner;
+					rowHeight = 0;
 				}
 
 				AlbumComposite control = selectionManager[album];
 				if (control != null)
 				{
-					y = Math.Max(control.Layout(x, listOffsetY), y);
+					rowHeight = Math.Max(control.Layout(x, listOffsetY), rowHeight);
 				}
 				else
 				{
-					if (y == 0 || (scrollPanel.ScrollPosition <= listOffsetY + y * 2 && scrollPanel.ScrollPosition + scrollPanel.Height >= listOffsetY))
+					if (rowHeight == 0 || (scrollPanel.ScrollPosition <= listOffsetY + rowHeight * 2 && scrollPanel.ScrollPosition + scrollPanel.Height >= listOffsetY))
 					{
 						control = new AlbumComposite(scrollPanel, album);
 						control.DragStarted += (obj) => Drag(album, control, obj);
-						y = Math.Max(control.Layout(x, listOffsetY), y);
+						rowHeight = Math.Max(control.Layout(x, listOffsetY), rowHeight);
 						selectionManager.Add(album, control, () => Play(album));
 					}
 				}
@@ -135,7 +135,7 @@ namespace Altatia.Frontend.Views
 				if (x + widthInner + listPaddingHorizontalInner > width)
 				{
 					x = listPaddingHorizontalInner;
-					listOffsetY += y + paddingVerticalInner;
+					listOffsetY += rowHeight + paddingVerticalInner;
 				}
 				if (loadingRing == null)
 					loadingRing = CreateLoadingRing(scrollPanel);
@@ -148,7 +148,7 @@ namespace Altatia.Frontend.Views
 				loadingRing = null;
 			}
 
-			scrollPanel.ContentHeight = listOffsetY + y + paddingVerticalInner;
+			scrollPanel.ContentHeight = listOffsetY + rowHeight + paddingVerticalInner;
 			if (listOverflowWidth != scrollPanel.Width - scrollPanel.ContentWidth)
 				LayoutAlbums();
 		}
