@@ -255,10 +255,10 @@ namespace Altatia.Frontend.Views
 				play.Layout(artist.Left, artist.Bottom + 16);
 			}
 
-			splitter.Left = play.Right + Math.Max(8, 10);
+			splitter.Left = play.Right + Math.Max(Sizes.InnerGap, Sizes.HorizontalSelection);
 			splitter.Top = play.Top;
 
-			enqueue.Layout(splitter.Right + Math.Max(8, 10), splitter.Top);
+			enqueue.Layout(splitter.Right + Math.Max(Sizes.InnerGap, Sizes.HorizontalSelection), splitter.Top);
 
 			var y = (cover == null ? enqueue.Bottom : Math.Max(cover.Bottom, enqueue.Bottom)) + 24;
 

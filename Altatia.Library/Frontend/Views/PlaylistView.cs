@@ -96,10 +96,10 @@ namespace Altatia.Frontend.Views
 
             this.play.Layout(this.name.Left, this.name.Bottom + 8);
 
-            this.splitter.Left = this.play.Right + Math.Max(8, 10);
+            this.splitter.Left = this.play.Right + Math.Max(Sizes.InnerGap, Sizes.HorizontalSelection);
             this.splitter.Top = this.name.Bottom + 8;
 
-            this.enqueue.Layout(this.splitter.Right + Math.Max(8, 10) + 1, this.name.Bottom + 8);
+            this.enqueue.Layout(this.splitter.Right + Math.Max(Sizes.InnerGap, Sizes.HorizontalSelection) + 1, this.name.Bottom + 8);
 
             return this.play.Bottom;
         }
