@@ -119,7 +119,7 @@ namespace Altatia.Frontend.Views
 			const int x = 24;
 			int y = 16;
 
-			const int width = 960;
+			const int width = Sizes.SettingsMaxWidth;
 			int w = Math.Min(width, this.Panel.Width - x * 2);
 			int l = MaxWidth(this.collectionLabel, this.languageLabel, this.resumeLabel, this.updateLabel);
 
@@ -149,7 +149,7 @@ namespace Altatia.Frontend.Views
 
 			this.languageComboBox.Left = x + l + 24;
 			this.languageComboBox.Top = y + (this.languageLabel.Height - this.languageComboBox.Height) / 2;
-			this.languageComboBox.Width = 140;
+			this.languageComboBox.Width = Sizes.LanguageComboBoxWidth;
 
 			this.languageCheckBox.Left = this.languageComboBox.Right + 8;
 			this.languageCheckBox.Top = y + (this.languageLabel.Height - this.languageCheckBox.Height) / 2;
@@ -161,7 +161,7 @@ namespace Altatia.Frontend.Views
 
 			this.resumeComboBox.Left = x + l + 24;
 			this.resumeComboBox.Top = y + (this.resumeLabel.Height - this.resumeComboBox.Height) / 2;
-			this.resumeComboBox.Width = 420;
+			this.resumeComboBox.Width = Sizes.ResumeComboBoxWidth;
 
 			if (this.resumeComboBox.Value == ResumeMode.AudiobooksOnly)
 			{
