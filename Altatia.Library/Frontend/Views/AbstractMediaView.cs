@@ -62,10 +62,10 @@ namespace Altatia.Frontend.Views
 		protected static ILoadingRing CreateLoadingRing( IContainerControl parent)
 		{
 			ILoadingRing loadingRing = parent.CreateLoadingRing();
-			loadingRing.Color = 0x6E6E6EFF;
-			loadingRing.Thickness = 4;
+			loadingRing.Color = Colors.GrayDark;
+			loadingRing.Thickness = Sizes.LoadingRingThickness;
 			loadingRing.Duration = Durations.LoadingRingRotation;
-			loadingRing.Size = 64;
+			loadingRing.Size = Sizes.LoadingRingSize;
 			return loadingRing;
 		}
 
