@@ -80,8 +80,8 @@ namespace Altatia.Frontend.Views
 
 		protected override void Layout()
 		{
-			const int labelWidth = 208;
-			const int ringWidth = 64;
+			const int navigationWidth = Sizes.NavigationWidth;
+			const int ringWidth = Sizes.LoadingRingSize;
 			const int paddingTop = 16;
 
 			if (IsEmpty)
@@ -92,7 +92,7 @@ namespace Altatia.Frontend.Views
 						DisposeEmptyLabel();
 					if (loadingRing == null)
 						CreateLoadingRing();
-					loadingRing.Left = (Panel.Width - labelWidth - ringWidth) / 2;
+					loadingRing.Left = (Panel.Width - navigationWidth - ringWidth) / 2;
 					loadingRing.Top = (Panel.Height - paddingTop - ringWidth) / 2 - paddingTop;
 				}
 				else
@@ -101,7 +101,7 @@ namespace Altatia.Frontend.Views
 						DisposeLoadingRing();
 					if (emptyLabel == null)
 						CreateEmptyLabel();
-					emptyLabel.Left = (Panel.Width - labelWidth - emptyLabel.Width) / 2;
+					emptyLabel.Left = (Panel.Width - navigationWidth - emptyLabel.Width) / 2;
 					emptyLabel.Top = (Panel.Height - paddingTop - emptyLabel.Height) / 2 - paddingTop;
 				}
 				Layout(true);
