@@ -332,7 +332,7 @@ namespace Altatia.Frontend.Views
         {
             this.selectPanel.Left = 0;
             this.selectPanel.Top = 0;
-            this.selectPanel.Width = 208 + ((this.Window.Width - 980) / 16) + this.selectPanel.ScrollBarWidth;
+            this.selectPanel.Width = Sizes.SidePanelWidth + ((this.Window.Width - Sizes.WindowMinimumWidth) / 16) + this.selectPanel.ScrollBarWidth;
             this.selectPanel.Height = this.Panel.Height;
 
             var cw = this.selectPanel.ContentWidth;
