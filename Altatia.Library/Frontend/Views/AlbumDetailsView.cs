@@ -68,8 +68,8 @@ namespace Altatia.Frontend.Views
 				if (album.Cover != null)
 				{
 					cover = scrollPanel.CreateImage();
-					cover.Width = 156;
-					cover.Height = Convert.ToInt32(album.Cover.Height * (156 / (double) album.Cover.Width));
+					cover.Width = Sizes.CoverSize;
+					cover.Height = Convert.ToInt32(album.Cover.Height * (Sizes.CoverSize / (double) album.Cover.Width));
 					cover.Source = album.Cover;
 				}
 
@@ -131,9 +131,9 @@ namespace Altatia.Frontend.Views
 				{
 					if (updatedAlbum.Cover != null)
 					{
-						if (cover == null) { cover = scrollPanel.CreateImage(); cover.Width = 156; }
+						if (cover == null) { cover = scrollPanel.CreateImage(); cover.Width = Sizes.CoverSize; }
 
-						cover.Height = Convert.ToInt32(updatedAlbum.Cover.Height * (156 / (double) updatedAlbum.Cover.Width));
+						cover.Height = Convert.ToInt32(updatedAlbum.Cover.Height * (Sizes.CoverSize / (double) updatedAlbum.Cover.Width));
 						cover.Source = updatedAlbum.Cover;
 					}
 					else if (cover != null)
