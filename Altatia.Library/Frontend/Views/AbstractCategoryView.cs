@@ -31,7 +31,6 @@ namespace Altatia.Frontend.Views
 
         internal AbstractCategoryView(Application application) : base(application)
         {
-            var watch = System.Diagnostics.Stopwatch.StartNew();
             this.categories = new SortedSet<string>(Comparers.AlphabeticalTexts);
 
             this.groupedAlbums = new SortedMultiValueDictionary<string, Album>(Comparers.AlphabeticalAlbums);
@@ -333,7 +332,7 @@ namespace Altatia.Frontend.Views
         {
             this.selectPanel.Left = 0;
             this.selectPanel.Top = 0;
-            this.selectPanel.Width = 208 + ((this.Window.Width - 980) / 16) + this.selectPanel.ScrollBarWidth;
+            this.selectPanel.Width = Sizes.SidePanelWidth + ((this.Window.Width - Sizes.WindowMinimumWidth) / 16) + this.selectPanel.ScrollBarWidth;
             this.selectPanel.Height = this.Panel.Height;
 
             var cw = this.selectPanel.ContentWidth;
@@ -514,7 +513,7 @@ namespace Altatia.Frontend.Views
                         this.songsManager.Add(song, control, () => this.Play(this.songsManager.Values, song));
                     }
 
-                    control.UpdateBackground((uint)(songCountCur % 2 == 0 ? 0xEFEFEFFF : 0xFFFFFFFF));
+                    control.UpdateBackground(songCountCur % 2 == 0 ? 0xEFEFEFFF : 0xFFFFFFFF);
 
                     control.Layout(x, y + yTmp, colWidth, 28);
                     control.IsVisible = true;

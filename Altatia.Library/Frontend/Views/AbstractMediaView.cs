@@ -8,7 +8,6 @@ using Altatia.Logging;
 using Altatia.Model;
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 
 namespace Altatia.Frontend.Views
 {
@@ -63,10 +62,10 @@ namespace Altatia.Frontend.Views
 		protected static ILoadingRing CreateLoadingRing( IContainerControl parent)
 		{
 			ILoadingRing loadingRing = parent.CreateLoadingRing();
-			loadingRing.Color = 0x6E6E6EFF;
-			loadingRing.Thickness = 4;
+			loadingRing.Color = Colors.GrayDark;
+			loadingRing.Thickness = Sizes.LoadingRingThickness;
 			loadingRing.Duration = Durations.LoadingRingRotation;
-			loadingRing.Size = 64;
+			loadingRing.Size = Sizes.LoadingRingSize;
 			return loadingRing;
 		}
 
@@ -81,8 +80,8 @@ namespace Altatia.Frontend.Views
 
 		protected override void Layout()
 		{
-			const int labelWidth = 208;
-			const int ringWidth = 64;
+			const int navigationWidth = Sizes.NavigationWidth;
+			const int ringWidth = Sizes.LoadingRingSize;
 			const int paddingTop = 16;
 
 			if (IsEmpty)
@@ -93,7 +92,7 @@ namespace Altatia.Frontend.Views
 						DisposeEmptyLabel();
 					if (loadingRing == null)
 						CreateLoadingRing();
-					loadingRing.Left = (Panel.Width - labelWidth - ringWidth) / 2;
+					loadingRing.Left = (Panel.Width - navigationWidth - ringWidth) / 2;
 					loadingRing.Top = (Panel.Height - paddingTop - ringWidth) / 2 - paddingTop;
 				}
 				else
@@ -102,7 +101,7 @@ namespace Altatia.Frontend.Views
 						DisposeLoadingRing();
 					if (emptyLabel == null)
 						CreateEmptyLabel();
-					emptyLabel.Left = (Panel.Width - labelWidth - emptyLabel.Width) / 2;
+					emptyLabel.Left = (Panel.Width - navigationWidth - emptyLabel.Width) / 2;
 					emptyLabel.Top = (Panel.Height - paddingTop - emptyLabel.Height) / 2 - paddingTop;
 				}
 				Layout(true);
@@ -171,8 +170,6 @@ namespace Altatia.Frontend.Views
 
 		protected virtual void Play(IList<Song> songs, int start)
 		{
-			Stopwatch timer = Stopwatch.StartNew();
-
 			List<string> filenames = new List<string>();
 			foreach (Song song in songs)
 				filenames.Add(song.Path);
@@ -196,7 +193,6 @@ namespace Altatia.Frontend.Views
 			List<Album> albumList = new List<Album>(albums);
 			List<Song> songList = new List<Song>(songs);
 
-			Stopwatch timer = Stopwatch.StartNew();
 			IList<string> files = ExtractFiles(albums, songs);
 
 			if (songList.Count == 0 && albumList.Count == 1)
@@ -228,7 +224,6 @@ namespace Altatia.Frontend.Views
 			List<Album> albumList = new List<Album>(albums);
 			List<Song> songList = new List<Song>(songs);
 
-			Stopwatch timer = Stopwatch.StartNew();
 			IList<string> files = ExtractFiles(albums, songs);
 
 			if (songList.Count == 0 && albumList.Count == 1)

@@ -26,7 +26,7 @@ namespace Altatia.Frontend.Views
 		private ImageButton close;
 		private IImage      cover;
 		private ILabel      name;
-		private ILabel      aritist;
+		private ILabel      artist;
 		private TextButton  play;
 		private ILabel      splitter;
 		private TextButton  enqueue;
@@ -68,8 +68,8 @@ namespace Altatia.Frontend.Views
 				if (album.Cover != null)
 				{
 					cover = scrollPanel.CreateImage();
-					cover.Width = 156;
-					cover.Height = Convert.ToInt32(album.Cover.Height * (156 / (double) album.Cover.Width));
+					cover.Width = Sizes.CoverSize;
+					cover.Height = Convert.ToInt32(album.Cover.Height * (Sizes.CoverSize / (double) album.Cover.Width));
 					cover.Source = album.Cover;
 				}
 
@@ -79,9 +79,9 @@ namespace Altatia.Frontend.Views
 
 				if (album.Artists.Count > 0)
 				{
-					aritist = scrollPanel.CreateLabel();
-					aritist.Color = 0x6E6E6EFF;
-					aritist.Text = Formatter.Combine(album.Artists);
+					artist = scrollPanel.CreateLabel();
+					artist.Color = 0x6E6E6EFF;
+					artist.Text = Formatter.Combine(album.Artists);
 				}
 
 				play = new TextButton(scrollPanel, Language["Play"]);
@@ -131,9 +131,9 @@ namespace Altatia.Frontend.Views
 				{
 					if (updatedAlbum.Cover != null)
 					{
-						if (cover == null) { cover = scrollPanel.CreateImage(); cover.Width = 156; }
+						if (cover == null) { cover = scrollPanel.CreateImage(); cover.Width = Sizes.CoverSize; }
 
-						cover.Height = Convert.ToInt32(updatedAlbum.Cover.Height * (156 / (double) updatedAlbum.Cover.Width));
+						cover.Height = Convert.ToInt32(updatedAlbum.Cover.Height * (Sizes.CoverSize / (double) updatedAlbum.Cover.Width));
 						cover.Source = updatedAlbum.Cover;
 					}
 					else if (cover != null)
@@ -146,14 +146,14 @@ namespace Altatia.Frontend.Views
 
 					if (updatedAlbum.Artists.Count > 0)
 					{
-						if (aritist == null) { aritist = scrollPanel.CreateLabel(); aritist.Color = 0x6E6E6EFF; }
+						if (artist == null) { artist = scrollPanel.CreateLabel(); artist.Color = 0x6E6E6EFF; }
 
-						aritist.Text = Formatter.Combine(updatedAlbum.Artists);
+						artist.Text = Formatter.Combine(updatedAlbum.Artists);
 					}
-					else if (aritist != null)
+					else if (artist != null)
 					{
-						aritist.Dispose();
-						aritist = null;
+						artist.Dispose();
+						artist = null;
 					}
 				}
 			}
@@ -242,23 +242,23 @@ namespace Altatia.Frontend.Views
 				name.MaximumWidth = close.Left - cover.Right - 16 - 24;
 			}
 
-			if (aritist == null)
+			if (artist == null)
 			{
 				play.Layout(name.Left, name.Bottom + 16);
 			}
 			else
 			{
-				aritist.Left = name.Left;
-				aritist.Top = name.Bottom;
-				aritist.MaximumWidth = name.MaximumWidth;
+				artist.Left = name.Left;
+				artist.Top = name.Bottom;
+				artist.MaximumWidth = name.MaximumWidth;
 
-				play.Layout(aritist.Left, aritist.Bottom + 16);
+				play.Layout(artist.Left, artist.Bottom + 16);
 			}
 
-			splitter.Left = play.Right + Math.Max(8, 10);
+			splitter.Left = play.Right + Math.Max(Sizes.InnerGap, Sizes.HorizontalSelection);
 			splitter.Top = play.Top;
 
-			enqueue.Layout(splitter.Right + Math.Max(8, 10), splitter.Top);
+			enqueue.Layout(splitter.Right + Math.Max(Sizes.InnerGap, Sizes.HorizontalSelection), splitter.Top);
 
 			var y = (cover == null ? enqueue.Bottom : Math.Max(cover.Bottom, enqueue.Bottom)) + 24;
 
