@@ -19,7 +19,7 @@ namespace Altatia.Frontend.Composites {
 		private readonly IPanel button;
 		private readonly IImage cover;
 		private readonly ILabel name;
-		private readonly ILabel aritist;
+		private readonly ILabel artist;
 		
 		private IImage overlay = null;
 
@@ -70,10 +70,10 @@ namespace Altatia.Frontend.Composites {
 			name.Text = album.Name;
 			name.MaximumWidth = 0x9c;
 			
-			aritist = panel.CreateLabel();
-			aritist.Color = 0x6e6e6eff;
-			aritist.Text = Formatter.Combine(album.Artists);
-			aritist.MaximumWidth = 0x9c;
+			artist = panel.CreateLabel();
+			artist.Color = 0x6e6e6eff;
+			artist.Text = Formatter.Combine(album.Artists);
+			artist.MaximumWidth = 0x9c;
 		}
 		
 		public event Action<Altatia.GUI.Modifier> Select;
@@ -90,7 +90,7 @@ namespace Altatia.Frontend.Composites {
 				unchecked {
 					selection.IsVisible = value;
 					name.Color = (uint) (value ? 0x375621ff : 0x333333ff);
-					aritist.Color = (uint) (value ? 0x375621ff : 0x6e6e6eff);			
+					artist.Color = (uint) (value ? 0x375621ff : 0x6e6e6eff);			
 				}
 			}
 		}
@@ -115,13 +115,13 @@ namespace Altatia.Frontend.Composites {
 			name.Left = 0;
 			name.Top = cover.Top + cover.Height + 8;
 			
-			aritist.Left = 0;
-			aritist.Top = name.Top + name.Height;
+			artist.Left = 0;
+			artist.Top = name.Top + name.Height;
 		
 			panel.Left = x;
 			panel.Top = y;
 			panel.Width = 0x9c;
-			panel.Height = aritist.Top + aritist.Height;
+			panel.Height = artist.Top + artist.Height;
 			
 			selection.Left = panel.Left - 10;
 			selection.Top = panel.Top - 6;
@@ -134,7 +134,7 @@ namespace Altatia.Frontend.Composites {
 		internal void Update(Album album) {
 			cover.Source = (object) album.Cover ?? defaultCoverRenderer;
 			name.Text = album.Name;
-			aritist.Text = Formatter.Combine(album.Artists);
+			artist.Text = Formatter.Combine(album.Artists);
 		}
 		
 		private void UpdateOverlay(Altatia.GUI.Modifier modifier) {
