@@ -57,23 +57,23 @@ namespace Altatia.Frontend.Composites {
 			};
 			
 			button = panel.CreatePanel();
-			button.Width = 0x9c;
-			button.Height = 0x9c;
+			button.Width = Sizes.CoverSize;
+			button.Height = Sizes.CoverSize;
 			
 			cover = button.CreateImage();
-			cover.Width = 0x9c;
-			cover.Height = 0x9c;
+			cover.Width = Sizes.CoverSize;
+			cover.Height = Sizes.CoverSize;
 			cover.Source = (object) album.Cover ?? defaultCoverRenderer;
 			
 			name = panel.CreateLabel();
 			name.Bold = true;
 			name.Text = album.Name;
-			name.MaximumWidth = 0x9c;
+			name.MaximumWidth = Sizes.CoverSize;
 			
 			artist = panel.CreateLabel();
 			artist.Color = 0x6e6e6eff;
 			artist.Text = Formatter.Combine(album.Artists);
-			artist.MaximumWidth = 0x9c;
+			artist.MaximumWidth = Sizes.CoverSize;
 		}
 		
 		public event Action<Altatia.GUI.Modifier> Select;
@@ -120,7 +120,7 @@ namespace Altatia.Frontend.Composites {
 		
 			panel.Left = x;
 			panel.Top = y;
-			panel.Width = 0x9c;
+			panel.Width = Sizes.CoverSize;
 			panel.Height = artist.Top + artist.Height;
 			
 			selection.Left = panel.Left - 10;
