@@ -79,7 +79,7 @@ namespace Altatia.Frontend.Editor
 
             if (cover != this.album.CoverData && this.album.Songs.Count > 0)
             {
-                CoverData thumbnail = cover == null ? null : CoverFactory.Resize(cover, 156);
+                CoverData thumbnail = cover == null ? null : CoverFactory.Resize(cover, Sizes.CoverSize);
 
                 this.backend.FileSystem.ReplaceCover(this.album, this.album.CommonPath, this.album.CoverData, thumbnail, cover == null ? null : cover.Bitmap);
                 this.album.CoverData = thumbnail;
@@ -93,7 +93,7 @@ namespace Altatia.Frontend.Editor
 
                 if (indicator != null)
                 {
-                    CoverData thumbnail = cover == null ? null : CoverFactory.Resize(cover, 156);
+                    CoverData thumbnail = cover == null ? null : CoverFactory.Resize(cover, Sizes.CoverSize);
 
                     this.backend.FileSystem.ReplaceCover(indicator, indicator.CommonPath, indicator.CoverData, thumbnail, cover == null ? null : cover.Bitmap);
                     indicator.CoverData = thumbnail;

@@ -122,7 +122,7 @@ namespace Altatia.Frontend.Editor.Tabs {
 			this.coverLabel.Left = 8;
 			this.coverLabel.Top = top + (textHeight - this.coverLabel.Height) / 2;
 
-			const int coverSize = 156;
+			const int coverSize = Sizes.CoverSize;
 			this.coverImage.Left = 8 + labelWidth + 8;
 			this.coverImage.Top = this.genreText.Bottom + 8;
 			this.coverImage.Width = coverSize;
