@@ -60,7 +60,7 @@ namespace Altatia.Frontend.Composites {
 			image.Width = size;
 			image.Height = size;
 			if (selection != null) {
-				var m = System.Math.Min(10, 6);
+				var m = System.Math.Min(Sizes.HorizontalSelection, Sizes.VerticalSelection);
 				selection.Left = panel.Left - m;
 				selection.Top = panel.Top - m;
 				selection.Width = panel.Width + 2 * m;
