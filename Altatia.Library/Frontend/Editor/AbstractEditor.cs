@@ -120,11 +120,11 @@ namespace Altatia.Frontend.Editor
             this.tabControl.Width = this.panel.Width - 32;
             this.tabControl.Height = this.panel.Height - this.tabControl.Top - 12;
 
-            this.cancelButton.Width = 92;
+            this.cancelButton.Width = Sizes.CommandButtonWidth;
             this.cancelButton.Right = this.Window.ClientWidth - 16;
             this.cancelButton.Bottom = this.Window.ClientHeight - 12;
 
-            this.okButton.Width = 92;
+            this.okButton.Width = Sizes.CommandButtonWidth;
             this.okButton.Right = this.cancelButton.Left - 8;
             this.okButton.Bottom = this.cancelButton.Bottom;
         }

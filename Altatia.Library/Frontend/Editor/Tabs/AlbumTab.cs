@@ -134,7 +134,7 @@ namespace Altatia.Frontend.Editor.Tabs {
 
 			this.selectCoverButton.Left = this.coverImage.Right + 8;
 			this.selectCoverButton.Top = this.coverImage.Top;
-			this.selectCoverButton.Width = Math.Max(92, Math.Max(this.selectCoverButton.Width, this.removeCoverButton.Width));
+			this.selectCoverButton.Width = Math.Max(Sizes.CommandButtonWidth, Math.Max(this.selectCoverButton.Width, this.removeCoverButton.Width));
 
 			this.removeCoverButton.Left = this.coverImage.Right + 8;
 			this.removeCoverButton.Top = this.selectCoverButton.Bottom + 8;
