@@ -71,7 +71,7 @@ namespace Altatia.Frontend.Editor.Tabs {
 			this.coverLoader = this.Panel.CreateLoadingRing();
 			this.coverLoader.IsVisible = false;
 			this.coverLoader.Color = 0x6e6e6eff;
-			this.coverLoader.Thickness = 4;
+			this.coverLoader.Thickness = Sizes.LoadingRingThickness;
 			this.coverLoader.Duration = Durations.LoadingRingRotation;
 
 			this.selectCoverButton = this.Panel.CreateButton();
@@ -130,7 +130,7 @@ namespace Altatia.Frontend.Editor.Tabs {
 
 			this.coverLoader.Left = this.coverImage.Left + 46;
 			this.coverLoader.Top = this.coverImage.Top + 46;
-			this.coverLoader.Size = 64;
+			this.coverLoader.Size = Sizes.LoadingRingSize;
 
 			this.selectCoverButton.Left = this.coverImage.Right + 8;
 			this.selectCoverButton.Top = this.coverImage.Top;
