@@ -89,14 +89,14 @@ namespace Altatia.Frontend.Editor
 
             if (common != null && common != this.album.Name)
             {
-                Album indicator = this.MusicCollection.FindAlbum(common);
+                Album commonAlbum = this.MusicCollection.FindAlbum(common);
 
-                if (indicator != null)
+                if (commonAlbum != null)
                 {
                     CoverData thumbnail = cover == null ? null : CoverFactory.Resize(cover, Sizes.CoverSize);
 
-                    this.backend.FileSystem.ReplaceCover(indicator, indicator.CommonPath, indicator.CoverData, thumbnail, cover == null ? null : cover.Bitmap);
-                    indicator.CoverData = thumbnail;
+                    this.backend.FileSystem.ReplaceCover(commonAlbum, commonAlbum.CommonPath, commonAlbum.CoverData, thumbnail, cover == null ? null : cover.Bitmap);
+                    commonAlbum.CoverData = thumbnail;
                 }
             }
 
