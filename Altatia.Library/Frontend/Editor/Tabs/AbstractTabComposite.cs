@@ -185,8 +185,8 @@ namespace Altatia.Frontend.Editor.Tabs
                 return true;
             }
 
-            int committed;
-            return int.TryParse(text, out committed) && committed >= minimumValue;
+            int number;
+            return int.TryParse(text, out number) && number >= minimumValue;
         }
 
         /// <summary>
@@ -203,11 +203,11 @@ namespace Altatia.Frontend.Editor.Tabs
                 return null;
             }
 
-            int committed;
+            int number;
 
-            if (int.TryParse(text, out committed))
+            if (int.TryParse(text, out number))
             {
-                return committed;
+                return number;
             }
 
             return null;
