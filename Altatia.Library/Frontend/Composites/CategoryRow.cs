@@ -66,9 +66,8 @@ namespace Altatia.Frontend.Composites
             panel.Width = width;
             panel.Height = height;
 
-            int vertical_gap = (height - label.Height) / 2;
             label.Left = Sizes.InnerGap;
-            label.Top = vertical_gap;
+            label.Top = (height - label.Height) / 2;
             label.MaximumWidth = width - 2 * Sizes.InnerGap;
         }
 
