@@ -102,7 +102,7 @@ namespace Altatia.Frontend.Composites {
 			wildcardControl.UpdateBackground(0xefefefff);
 			wildcardControl.Layout(0, 0, panel.ContentWidth, 28);
 			var y = 28;
-			var b = false;
+			var odd = false;
 			foreach (var category in sortedCategories) {
 				CategoryRow control;
 				controls.TryGetValue(category, out control);
@@ -112,11 +112,11 @@ namespace Altatia.Frontend.Composites {
 						control.Clicked += delegate { Select(control, category); };
 						controls.Add(category, control);
 					}
-					control.UpdateBackground(b ? 0xefefefff : 0xffffffff);
+					control.UpdateBackground(odd ? 0xefefefff : 0xffffffff);
 					control.Layout(0, y, panel.ContentWidth, 28);
 				}
 				y += 28;
-				b = !b;
+				odd = !odd;
 			}
 		}
 		
