@@ -71,7 +71,7 @@ namespace Altatia.Frontend.Editor.Tabs {
 			this.coverLoader = this.Panel.CreateLoadingRing();
 			this.coverLoader.IsVisible = false;
 			this.coverLoader.Color = 0x6e6e6eff;
-			this.coverLoader.Thickness = 4;
+			this.coverLoader.Thickness = Sizes.LoadingRingThickness;
 			this.coverLoader.Duration = Durations.LoadingRingRotation;
 
 			this.selectCoverButton = this.Panel.CreateButton();
@@ -122,7 +122,7 @@ namespace Altatia.Frontend.Editor.Tabs {
 			this.coverLabel.Left = 8;
 			this.coverLabel.Top = top + (textHeight - this.coverLabel.Height) / 2;
 
-			const int coverSize = 156;
+			const int coverSize = Sizes.CoverSize;
 			this.coverImage.Left = 8 + labelWidth + 8;
 			this.coverImage.Top = this.genreText.Bottom + 8;
 			this.coverImage.Width = coverSize;
@@ -130,11 +130,11 @@ namespace Altatia.Frontend.Editor.Tabs {
 
 			this.coverLoader.Left = this.coverImage.Left + 46;
 			this.coverLoader.Top = this.coverImage.Top + 46;
-			this.coverLoader.Size = 64;
+			this.coverLoader.Size = Sizes.LoadingRingSize;
 
 			this.selectCoverButton.Left = this.coverImage.Right + 8;
 			this.selectCoverButton.Top = this.coverImage.Top;
-			this.selectCoverButton.Width = Math.Max(92, Math.Max(this.selectCoverButton.Width, this.removeCoverButton.Width));
+			this.selectCoverButton.Width = Math.Max(Sizes.CommandButtonWidth, Math.Max(this.selectCoverButton.Width, this.removeCoverButton.Width));
 
 			this.removeCoverButton.Left = this.coverImage.Right + 8;
 			this.removeCoverButton.Top = this.selectCoverButton.Bottom + 8;
