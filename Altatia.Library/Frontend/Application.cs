@@ -37,13 +37,13 @@ namespace Altatia.Frontend
 
 				window = toolkit.CreateWindow();
 				window.Title = "Altatia";
-				window.MinimumWidth = 980;
-				window.MinimumHeight = 540;
-				window.Width = 980 + Math.Max(0, (toolkit.AvailableWidth - 980) / 4);
-				window.Height = 540 + Math.Max(0, (toolkit.AvailableHeight - 540) / 4);
-				window.FontSize = 14;
-				window.ForegroundColor = 0x333333FF;
-				window.BackgroundColor = 0xFFFFFFFF;
+				window.MinimumWidth = Sizes.WindowMinimumWidth;
+				window.MinimumHeight = Sizes.WindowMinimumHeight;
+				window.Width = Sizes.WindowMinimumWidth + Math.Max(0, (toolkit.AvailableWidth - Sizes.WindowMinimumWidth) / 4);
+				window.Height = Sizes.WindowMinimumHeight + Math.Max(0, (toolkit.AvailableHeight - Sizes.WindowMinimumHeight) / 4);
+				window.FontSize = Sizes.FontSize;
+				window.ForegroundColor = Colors.Text;
+				window.BackgroundColor = Colors.Background;
 				window.SizeChanged += Layout;
 
 				handler = new ExceptionHandler(toolkit, window);
@@ -58,7 +58,7 @@ namespace Altatia.Frontend
 				header = new Header(this);
 				navigation = new Navigation(this);
 				loadingProgress = window.CreateProgressBar();
-				loadingProgress.Color = 0x79BC49FF;
+				loadingProgress.Color = Colors.ColorfulBackground;
 				thumbnail = new PlayerThumbnail(this);
 
 				alive = true;
@@ -124,7 +124,7 @@ namespace Altatia.Frontend
 					}
 
 					content = value;
-					if (alive) content.Resize(208, 72, window.ClientWidth - 208, window.ClientHeight - 72);
+					if (alive) content.Resize(Sizes.NavigationWidth, Sizes.HeaderHeight, window.ClientWidth - Sizes.NavigationWidth, window.ClientHeight - Sizes.HeaderHeight);
 				}
 			}
 		}
@@ -154,7 +154,7 @@ namespace Altatia.Frontend
 					else
 					{
 						content.IsVisible = false;
-						if (alive) overlay.Resize(208, 72, window.ClientWidth - 208, window.ClientHeight - 72);
+						if (alive) overlay.Resize(Sizes.NavigationWidth, Sizes.HeaderHeight, window.ClientWidth - Sizes.NavigationWidth, window.ClientHeight - Sizes.HeaderHeight);
 					}
 				}
 			}
@@ -177,16 +177,16 @@ namespace Altatia.Frontend
 		internal void Layout()
 		{
 			loadingProgress.Left = 0;
-			loadingProgress.Top = 72 - 4;
+			loadingProgress.Top = Sizes.HeaderHeight - Sizes.ProgressBarHeight;
 			loadingProgress.Width = window.ClientWidth;
-			loadingProgress.Height = 4;
+			loadingProgress.Height = Sizes.ProgressBarHeight;
 
-			header.Resize(0, 0, window.ClientWidth, 72);
-			navigation.Resize(0, 72, 208 + navigation.OverflowSpace, window.ClientHeight - 72);
+			header.Resize(0, 0, window.ClientWidth, Sizes.HeaderHeight);
+			navigation.Resize(0, Sizes.HeaderHeight, Sizes.NavigationWidth + navigation.OverflowSpace, window.ClientHeight - Sizes.HeaderHeight);
 
-			int offset = 208 + (navigation.HasOverflow ? navigation.OverflowSpace : 0);
-			content.Resize(offset, 72, window.ClientWidth - offset, window.ClientHeight - 72);
-			overlay?.Resize(offset, 72, window.ClientWidth - offset, window.ClientHeight - 72);
+			int offset = Sizes.NavigationWidth + (navigation.HasOverflow ? navigation.OverflowSpace : 0);
+			content.Resize(offset, Sizes.HeaderHeight, window.ClientWidth - offset, window.ClientHeight - Sizes.HeaderHeight);
+			overlay?.Resize(offset, Sizes.HeaderHeight, window.ClientWidth - offset, window.ClientHeight - Sizes.HeaderHeight);
 		}
 
 		private void UpdateProgress(double value)
