@@ -54,23 +54,23 @@ namespace Altatia.Frontend
             Window.RegisterMediaAction(MediaKey.Previous, BackwardsButton);
             Window.RegisterMediaAction(MediaKey.Next, ForwardsButton);
 
-            Panel.BackgroundColor = 0xCFCFCFFF;
+            Panel.BackgroundColor = Colors.GrayNormal;
             Panel.MouseMoved += (x, y) => { volumeToggleDisabled = false; };
             Panel.KeyPressed += key => { volumePopup.IsVisible &= key != Key.Enter; };
 
-            backwardsButton = new ImageButton(Panel, new BackwardButtonRenderer(0x6E6E6EFF), false);
+            backwardsButton = new ImageButton(Panel, new BackwardButtonRenderer(Colors.GrayDark), false);
             backwardsButton.Clicked += BackwardsButton;
 
-            playButton = new ImageButton(Panel, new PlayButtonRenderer(0x6E6E6EFF), false);
+            playButton = new ImageButton(Panel, new PlayButtonRenderer(Colors.GrayDark), false);
             playButton.Clicked += TogglePlayButton;
 
-            forwardsButton = new ImageButton(Panel, new ForwardButtonRenderer(0x6E6E6EFF), false);
+            forwardsButton = new ImageButton(Panel, new ForwardButtonRenderer(Colors.GrayDark), false);
             forwardsButton.Clicked += ForwardsButton;
 
             volumeMainSlider = Panel.CreateSlider();
-            volumeMainSlider.ForegroundColor = 0x6E6E6EFF;
-            volumeMainSlider.HighlightColor = 0x79BC49FF;
-            volumeMainSlider.BackgroundColor = 0xDFDFDFFF;
+            volumeMainSlider.ForegroundColor = Colors.GrayDark;
+            volumeMainSlider.HighlightColor = Colors.ColorfulBackground;
+            volumeMainSlider.BackgroundColor = Colors.GrayLight;
             volumeMainSlider.Minimum = 0;
             volumeMainSlider.Maximum = 100;
             volumeMainSlider.Value = Convert.ToInt32(Settings.Volume * 100);
@@ -80,9 +80,9 @@ namespace Altatia.Frontend
             volumePopup.BackgroundColor = Panel.BackgroundColor;
 
             volumePopupSlider = volumePopup.CreateSlider();
-            volumePopupSlider.ForegroundColor = 0x6E6E6EFF;
-            volumePopupSlider.HighlightColor = 0x79BC49FF;
-            volumePopupSlider.BackgroundColor = 0xDFDFDFFF;
+            volumePopupSlider.ForegroundColor = Colors.GrayDark;
+            volumePopupSlider.HighlightColor = Colors.ColorfulBackground;
+            volumePopupSlider.BackgroundColor = Colors.GrayLight;
             volumePopupSlider.Minimum = 0;
             volumePopupSlider.Maximum = 100;
             volumePopupSlider.Value = Convert.ToInt32(Settings.Volume * 100);
@@ -95,8 +95,8 @@ namespace Altatia.Frontend
             volumeToggle.Toggled += ToggleVolumeButton;
 
             infoPanel = Panel.CreatePanel();
-            infoPanel.BackgroundColor = 0xDFDFDFFF;
-            infoPanel.Height = 72;
+            infoPanel.BackgroundColor = Colors.GrayLight;
+            infoPanel.Height = Sizes.HeaderHeight;
             infoPanel.LeftClicked += Seek;
             infoPanel.MouseMoved += UpdateSeekingPosition;
             infoPanel.MouseLeft += ResetSeekingPosition;
@@ -106,14 +106,14 @@ namespace Altatia.Frontend
 
             titleLabel = infoPanel.CreateLabel();
             titleLabel.Text = "Altatia";
-            titleLabel.Color = 0x6E6E6EFF;
+            titleLabel.Color = Colors.GrayDark;
 
             artistLabel = infoPanel.CreateLabel();
-            artistLabel.Color = 0x6E6E6EFF;
+            artistLabel.Color = Colors.GrayDark;
             artistLabel.IsVisible = false;
 
             playingProgress = infoPanel.CreateProgressBar();
-            playingProgress.Color = 0x333333FF;
+            playingProgress.Color = Colors.Text;
             playingProgress.IsVisible = false;
 
             durationLabel = infoPanel.CreateLabel();
@@ -128,7 +128,7 @@ namespace Altatia.Frontend
             repeatToggle.Toggled += RepeatToogle;
 
             searchBox = Panel.CreateSearchBox();
-            searchBox.IconSource = new SvgParser("Search").Create(0x333333FF);
+            searchBox.IconSource = new SvgParser("Search").Create(Colors.Text);
             searchBox.TextChanged += TriggerSearch;
             searchBox.TextChanged += UpdateSearchIcon;
             searchBox.IconClicked += ResetSearch;
@@ -157,14 +157,14 @@ namespace Altatia.Frontend
 
         protected override void Layout()
         {
-            int buttonTop = (Panel.Height - 40) / 2;
+            int buttonTop = (Panel.Height - Sizes.HeaderButtonSize) / 2;
             int playButtonOffset = paused ? 0 : 4;
 
-            backwardsButton.Layout(24, buttonTop, 40);
-            playButton.Layout(24 + 64 + playButtonOffset, buttonTop, 40);
-            forwardsButton.Layout(24 + 128, buttonTop, 40);
+            backwardsButton.Layout(24, buttonTop, Sizes.HeaderButtonSize);
+            playButton.Layout(24 + 64 + playButtonOffset, buttonTop, Sizes.HeaderButtonSize);
+            forwardsButton.Layout(24 + 128, buttonTop, Sizes.HeaderButtonSize);
 
-            infoPanel.Width = 376 + (Panel.Width - 980) / 3;
+            infoPanel.Width = Sizes.HeaderInfoWidth + (Panel.Width - Sizes.WindowMinimumWidth) / 3;
             infoPanel.Left = (Panel.Width - infoPanel.Width) / 2;
             infoPanel.Top = 0;
 
@@ -175,7 +175,7 @@ namespace Altatia.Frontend
                 volumeMainSlider.IsVisible = true;
                 volumeToggle.IsVisible = false;
                 volumeMainSlider.Top = (Panel.Height - volumeMainSlider.Height) / 2;
-                volumeMainSlider.Width = 120 + (Panel.Width - 980) / 32;
+                volumeMainSlider.Width = Sizes.VolumeSliderSize + (Panel.Width - Sizes.WindowMinimumWidth) / 32;
                 volumeMainSlider.Left = forwardsButton.Right + (infoPanel.Left - forwardsButton.Right - volumeMainSlider.Width) / 2;
             }
             else
@@ -188,7 +188,7 @@ namespace Altatia.Frontend
             shuffleToggle.Layout(infoPanel.Right + 8, infoPanel.Top + 8, 24);
             repeatToggle.Layout(infoPanel.Right + 8, infoPanel.Bottom - 24 - 8, 24);
 
-            searchBox.Width = forwardsButton.Right + (Panel.Width - 980) / 8;
+            searchBox.Width = forwardsButton.Right + (Panel.Width - Sizes.WindowMinimumWidth) / 8;
             searchBox.Right = Panel.Width - 12;
             searchBox.Bottom = Panel.Height - 8;
         }
@@ -222,7 +222,7 @@ namespace Altatia.Frontend
 
                 playingProgress.Left = 12 + coverWidth;
                 playingProgress.Width = durationLabel.Left - 24 - coverWidth;
-                playingProgress.Height = 4;
+                playingProgress.Height = Sizes.ProgressBarHeight;
                 playingProgress.Bottom = durationLabel.Bottom - (durationLabel.Height - playingProgress.Height) / 2;
             }
             else
@@ -274,14 +274,14 @@ namespace Altatia.Frontend
             if (paused)
             {
                 Logger.Info("Pressed play button");
-                playButton.Update(new PlayButtonRenderer(0x6E6E6EFF));
+                playButton.Update(new PlayButtonRenderer(Colors.GrayDark));
                 Backend.PlayQueue.Continue();
                 paused = false;
             }
             else
             {
                 Logger.Info("Pressed pause button");
-                playButton.Update(new PauseButtonRenderer(0x6E6E6EFF));
+                playButton.Update(new PauseButtonRenderer(Colors.GrayDark));
                 Backend.PlayQueue.Pause();
                 paused = true;
             }
@@ -417,11 +417,11 @@ namespace Altatia.Frontend
         {
             if (searchBox.Text.Length == 0)
             {
-                searchBox.IconSource = new SvgParser("Search").Create(0x333333FF);
+                searchBox.IconSource = new SvgParser("Search").Create(Colors.Text);
             }
             else
             {
-                searchBox.IconSource = new CloseRenderer(0x333333FF);
+                searchBox.IconSource = new CloseRenderer(Colors.Text);
             }
         }
 
@@ -460,7 +460,7 @@ namespace Altatia.Frontend
                 if (playingProgress.IsVisible)
                 {
                     titleLabel.Text = "Altatia";
-                    titleLabel.Color = 0x6E6E6EFF;
+                    titleLabel.Color = Colors.GrayDark;
                     titleLabel.Bold = false;
                     coverImage.IsVisible = false;
                     artistLabel.IsVisible = false;
@@ -475,7 +475,7 @@ namespace Altatia.Frontend
                 var cover = song.Album?.Cover;
                 coverImage.Source = cover;
                 titleLabel.Text = song.Title;
-                titleLabel.Color = 0x333333FF;
+                titleLabel.Color = Colors.Text;
                 titleLabel.Bold = true;
                 artistLabel.Text = Formatter.Combine(song.Artists);
 
@@ -515,11 +515,11 @@ namespace Altatia.Frontend
             {
                 if (paused)
                 {
-                    playButton.Update(new PauseButtonRenderer(0x6E6E6EFF));
+                    playButton.Update(new PauseButtonRenderer(Colors.GrayDark));
                 }
                 else
                 {
-                    playButton.Update(new PlayButtonRenderer(0x6E6E6EFF));
+                    playButton.Update(new PlayButtonRenderer(Colors.GrayDark));
                 }
                 this.paused = paused;
                 Layout();
