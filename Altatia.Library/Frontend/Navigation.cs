@@ -41,23 +41,23 @@ namespace Altatia.Frontend
 		internal Navigation(Application application)
 			: base(application, application.Window.CreateScrollPanel())
 		{
-			albumsButton = new NavigationButton(Panel, new AlbumIconRenderer(0x333333FF), language["Albums"]);
+			albumsButton = new NavigationButton(Panel, new AlbumIconRenderer(Colors.Text), language["Albums"]);
 			albumsButton.IsSelected = true;
 			albumsButton.Clicked += () => { Select(albumsButton); };
 
-			genresButton = new NavigationButton(Panel, new SvgParser("Genre").Create(0x333333FF), language["Genres"]);
+			genresButton = new NavigationButton(Panel, new SvgParser("Genre").Create(Colors.Text), language["Genres"]);
 			genresButton.Clicked += () => { Select(genresButton); };
 
-			artistsButton = new NavigationButton(Panel, new SvgParser("Artist").Create(0x333333FF), language["Artists"]);
+			artistsButton = new NavigationButton(Panel, new SvgParser("Artist").Create(Colors.Text), language["Artists"]);
 			artistsButton.Clicked += () => { Select(artistsButton); };
 
-			tracksButton = new NavigationButton(Panel, new TracksIconRenderer(0x333333FF), language["Tracks"]);
+			tracksButton = new NavigationButton(Panel, new TracksIconRenderer(Colors.Text), language["Tracks"]);
 			tracksButton.Clicked += () => { Select(tracksButton); };
 
-			playingButton = new NavigationButton(Panel, new PlayingIconRenderer(0x333333FF), language["Playing"]);
+			playingButton = new NavigationButton(Panel, new PlayingIconRenderer(Colors.Text), language["Playing"]);
 			playingButton.Clicked += () => { Select(playingButton); };
 
-			settingsButton = new NavigationButton(Panel, new SvgParser("Settings").Create(0x333333FF), language["Settings"]);
+			settingsButton = new NavigationButton(Panel, new SvgParser("Settings").Create(Colors.Text), language["Settings"]);
 			settingsButton.Clicked += () => { Select(settingsButton); };
 
 			// Order playlists and create buttons
@@ -121,7 +121,7 @@ namespace Altatia.Frontend
 
 		protected override void Layout()
 		{
-			int width = 208;
+			int width = Sizes.NavigationWidth;
 			int bottom = 16;
 			int buttonHeight = 24;
 
@@ -132,7 +132,7 @@ namespace Altatia.Frontend
 			top += 32; tracksButton.Layout(top, width, buttonHeight);
 			if (playlistButtons.Count > 0)
 			{
-				top += 12;
+				top += Sizes.NavigationGroupGap;
 				foreach (AbstractNavigationButton button in playlistButtons.Keys)
 				{
 					top += 32; button.Layout(top, width, buttonHeight);
@@ -392,7 +392,7 @@ namespace Altatia.Frontend
 
 		private NavigationButton CreateButton(Playlist playlist, bool selected)
 		{
-			NavigationButton button = new NavigationButton(Panel, new PlaylistIconRenderer(0x333333FF), playlist.Name);
+			NavigationButton button = new NavigationButton(Panel, new PlaylistIconRenderer(Colors.Text), playlist.Name);
 			button.IsSelected = selected;
 			button.Clicked += () => { Select(button); };
 			button.RightClicked += () => ShowMenu(button, playlist);
@@ -402,7 +402,7 @@ namespace Altatia.Frontend
 
 		private NavigationInlineEditor CreateEditor(Playlist playlist, bool selected)
 		{
-			NavigationInlineEditor editor = new NavigationInlineEditor(Window, Panel, new PlaylistIconRenderer(0x333333FF), playlist.Name, (name) => ValidateName(playlist, name));
+			NavigationInlineEditor editor = new NavigationInlineEditor(Window, Panel, new PlaylistIconRenderer(Colors.Text), playlist.Name, (name) => ValidateName(playlist, name));
 			editor.IsSelected = selected;
 			editor.ApplyText += (text) => { ApplyText(editor, playlist, text.Trim()); };
 			editor.RevertText += () => { ApplyText(editor, playlist, playlist.Name); };
