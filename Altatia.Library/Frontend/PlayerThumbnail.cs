@@ -155,7 +155,7 @@ namespace Altatia.Frontend
 				if(preview == null)
 				{
 					preview = application.Window.GetOrCreatePreview();
-					preview.BackgroundColor = 0xDFDFDFFF;
+					preview.BackgroundColor = Colors.GrayLight;
 					preview.SizeChanged += Layout;
 
 					backwardsButton = preview.CreatePreviewButton();
@@ -179,17 +179,17 @@ namespace Altatia.Frontend
 
 					titleLabel = preview.CreateLabel();
 					titleLabel.Bold = true;
-					titleLabel.Color = 0x333333FF;
+					titleLabel.Color = Colors.Text;
 
 					artistLabel = preview.CreateLabel();
-					artistLabel.Color = 0x6E6E6EFF;
+					artistLabel.Color = Colors.GrayDark;
 
 					playingProgress = preview.CreateProgressBar();
-					playingProgress.Color = 0x333333FF;
-					playingProgress.Height = 4;
+					playingProgress.Color = Colors.Text;
+					playingProgress.Height = Sizes.ProgressBarHeight;
 
 					durationLabel = preview.CreateLabel();
-					durationLabel.Color = 0x333333FF;
+					durationLabel.Color = Colors.Text;
 				}
 
 				var cover = song.Album?.Cover;
