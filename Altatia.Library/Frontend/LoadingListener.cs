@@ -127,7 +127,7 @@ namespace Altatia.Frontend
 				backend.FileSystem.RefreshMusicCollection(MusicCollection.Path, songData);
 
 				foreach(var album in MusicCollection.Albums)
-					backend.FileSystem.RefreshCover(album, GetCoverPaths(album), 156, album.CoverData);
+					backend.FileSystem.RefreshCover(album, GetCoverPaths(album), Sizes.CoverSize, album.CoverData);
 			}
 		}
 
@@ -187,7 +187,7 @@ namespace Altatia.Frontend
 		private void LoadCovers(ICollection<Album> albums, ICollection<Song> songs)
 		{
 			foreach(var album in albums)
-				backend.FileSystem.LoadCover(album, GetCoverPaths(album), 156);
+				backend.FileSystem.LoadCover(album, GetCoverPaths(album), Sizes.CoverSize);
 		}
 
 		private void SetCover(Album album, CoverData cover)
