@@ -87,16 +87,16 @@ namespace Altatia.Frontend.ErrorReport
 
             this.window = window;
             panel = window.CreatePanel();
-            panel.BackgroundColor = 0xffffffff;
+            panel.BackgroundColor = Colors.Background;
             titleLabel = panel.CreateLabel();
             titleLabel.Text = language["ReportError"];
             titleLabel.Bold = true;
-            titleLabel.FontSize = 21;
+            titleLabel.FontSize = Sizes.TitleSize;
             messageLabel = panel.CreateLabel();
             messageLabel.Text = language["SendingReport"];
             loadingRing = panel.CreateLoadingRing();
-            loadingRing.Color = 0x6e6e6eff;
-            loadingRing.Thickness = 4;
+            loadingRing.Color = Colors.GrayDark;
+            loadingRing.Thickness = Sizes.LoadingRingThickness;
             loadingRing.Duration = Durations.LoadingRingRotation;
             cancelButton = window.CreateButton();
             cancelButton.Text = language["Cancel"];
@@ -121,11 +121,11 @@ namespace Altatia.Frontend.ErrorReport
             messageLabel.Left = 24;
             messageLabel.Top = titleLabel.Bottom + 32;
 
-            loadingRing.Size = 64;
-            loadingRing.Left = (panel.Width - 64) / 2;
-            loadingRing.Top = messageLabel.Top + (panel.Height - messageLabel.Top - 64) / 2;
+            loadingRing.Size = Sizes.LoadingRingSize;
+            loadingRing.Left = (panel.Width - Sizes.LoadingRingSize) / 2;
+            loadingRing.Top = messageLabel.Top + (panel.Height - messageLabel.Top - Sizes.LoadingRingSize) / 2;
 
-            cancelButton.Width = 92;
+            cancelButton.Width = Sizes.CommandButtonWidth;
             cancelButton.Right = window.ClientWidth - 16;
             cancelButton.Bottom = window.ClientHeight - 12;
         }
@@ -249,11 +249,11 @@ namespace Altatia.Frontend.ErrorReport
             this.window = window;
             alive = true;
             panel = window.CreatePanel();
-            panel.BackgroundColor = 0xffffffff;
+            panel.BackgroundColor = Colors.Background;
             titleLabel = panel.CreateLabel();
             titleLabel.Text = language["UnexpectedError"];
             titleLabel.Bold = true;
-            titleLabel.FontSize = 21;
+            titleLabel.FontSize = Sizes.TitleSize;
             @System.Drawing.Bitmap errorIcon = toolkit.CreateErrorIcon();
             errorImage = panel.CreateImage();
             errorImage.Source = errorIcon;
@@ -305,10 +305,10 @@ namespace Altatia.Frontend.ErrorReport
             versionLabel.Top = exceptionLabel.Bottom + 32;
             versionLabel.Width = panel.Width - versionLabel.Left - 24;
 
-            closeButton.Width = 92;
+            closeButton.Width = Sizes.CommandButtonWidth;
             closeButton.Right = window.ClientWidth - 16;
             closeButton.Bottom = window.ClientHeight - 12;
-            reportButton.Width = 92;
+            reportButton.Width = Sizes.CommandButtonWidth;
             reportButton.Right = closeButton.Left - 8;
             reportButton.Bottom = closeButton.Bottom;
         }
@@ -371,11 +371,11 @@ namespace Altatia.Frontend.ErrorReport
 
             this.window = window;
             panel = window.CreatePanel();
-            panel.BackgroundColor = 0xffffffff;
+            panel.BackgroundColor = Colors.Background;
             titleLabel = panel.CreateLabel();
             titleLabel.Text = language["ReportError"];
             titleLabel.Bold = true;
-            titleLabel.FontSize = 21;
+            titleLabel.FontSize = Sizes.TitleSize;
             messageLabel = panel.CreateMultilineLabel();
             messageLabel.Text = language["FormInfoText"];
             logInfoLabel = panel.CreateLabel();
@@ -447,10 +447,10 @@ namespace Altatia.Frontend.ErrorReport
             descriptionTextArea.Width = panel.Width - 48;
             descriptionTextArea.Height = panel.Height - descriptionTextArea.Top - 16;
 
-            cancelButton.Width = 92;
+            cancelButton.Width = Sizes.CommandButtonWidth;
             cancelButton.Right = window.ClientWidth - 16;
             cancelButton.Bottom = window.ClientHeight - 12;
-            submitButton.Width = 92;
+            submitButton.Width = Sizes.CommandButtonWidth;
             submitButton.Right = cancelButton.Left - 8;
             submitButton.Bottom = cancelButton.Bottom;
         }

@@ -32,11 +32,11 @@ namespace Altatia.Frontend.ErrorReport
 			this.language = language;
 			this.window = window;
 			this.panel = window.CreatePanel();
-			this.panel.BackgroundColor = 0xFFFFFFFF;
+			this.panel.BackgroundColor = Colors.Background;
 			this.titleLabel = this.panel.CreateLabel();
 			this.titleLabel.Text = language["SendingFailed"];
 			this.titleLabel.Bold = true;
-			this.titleLabel.FontSize = 21;
+			this.titleLabel.FontSize = Sizes.TitleSize;
 			this.messageLabel = this.panel.CreateMultilineLabel();
 			this.messageLabel.Text = language.Format("FailedInfoText", WEB_SITE_URL, E_MAIL_ADDRESS);
 			this.logInfoLabel = this.panel.CreateLabel();
@@ -88,7 +88,7 @@ namespace Altatia.Frontend.ErrorReport
 				this.descriptionTextArea.Width = this.panel.Width - 48;
 				this.descriptionTextArea.Height = this.panel.Height - this.descriptionTextArea.Top - 16;
 			}
-			this.closeButton.Width = 92;
+			this.closeButton.Width = Sizes.CommandButtonWidth;
 			this.closeButton.Right = this.window.ClientWidth - 16;
 			this.closeButton.Bottom = this.window.ClientHeight - 12;
 		}

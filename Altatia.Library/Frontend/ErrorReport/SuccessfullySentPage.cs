@@ -22,11 +22,11 @@ namespace Altatia.Frontend.ErrorReport
 			this.language = language;
 			this.window = window;
 			this.panel = window.CreatePanel();
-			this.panel.BackgroundColor = 0xFFFFFFFF;
+			this.panel.BackgroundColor = Colors.Background;
 			this.titleLabel = this.panel.CreateLabel();
 			this.titleLabel.Text = language["ReportSent"];
 			this.titleLabel.Bold = true;
-			this.titleLabel.FontSize = 21;
+			this.titleLabel.FontSize = Sizes.TitleSize;
 			this.thankYouLabel = this.panel.CreateLabel();
 			this.thankYouLabel.Text = language["ThankYou"];
 			this.thankYouLabel.Bold = true;
@@ -50,7 +50,7 @@ namespace Altatia.Frontend.ErrorReport
 			this.messageLabel.Left = 24;
 			this.messageLabel.Top = this.thankYouLabel.Bottom + 8;
 			this.messageLabel.Width = this.panel.Width - 48;
-			this.closeButton.Width = 92;
+			this.closeButton.Width = Sizes.CommandButtonWidth;
 			this.closeButton.Right = this.window.ClientWidth - 16;
 			this.closeButton.Bottom = this.window.ClientHeight - 12;
 		}
