@@ -121,11 +121,11 @@ namespace Altatia.Frontend
 
             shuffleToggle = new ImageToggle(Panel, new SvgParser("Shuffle"), false);
             shuffleToggle.SetToolTip(language["Shuffle"]);
-            shuffleToggle.Toggled += ShuffleToogle;
+            shuffleToggle.Toggled += ToggleShuffle;
 
             repeatToggle = new ImageToggle(Panel, new SvgParser("Repeat"), false);
             repeatToggle.SetToolTip(language["Repeat"]);
-            repeatToggle.Toggled += RepeatToogle;
+            repeatToggle.Toggled += ToggleRepeat;
 
             searchBox = Panel.CreateSearchBox();
             searchBox.IconSource = new SvgParser("Search").Create(Colors.Text);
@@ -317,13 +317,13 @@ namespace Altatia.Frontend
             Backend.PlayQueue.Volume = Settings.Volume;
         }
 
-        private void ShuffleToogle()
+        private void ToggleShuffle()
         {
             Logger.Info("Pressed shuffle toogle button");
             Backend.PlayQueue.Shuffle = shuffleToggle.IsActivated;
         }
 
-        private void RepeatToogle()
+        private void ToggleRepeat()
         {
             Logger.Info("Pressed repeat toogle button");
             Backend.PlayQueue.Repeat = repeatToggle.IsActivated;
