@@ -45,7 +45,7 @@ namespace Altatia.Frontend
 		{
 			if(preview.Width > 0 && preview.Height > 0)
 			{
-				int actAsRight = 0;
+				int coverRight = 0;
 
 				if(coverImage.IsVisible)
 				{
@@ -56,16 +56,16 @@ namespace Altatia.Frontend
 					coverImage.Width = preview.Width / 4;
 					coverImage.Height = cover == null ? 0 : cover.Height * coverImage.Width / cover.Width;
 
-					actAsRight = coverImage.Right;
+					coverRight = coverImage.Right;
 				}
 
-				titleLabel.Left = actAsRight + 8;
+				titleLabel.Left = coverRight + 8;
 				titleLabel.Top = 8;
-				titleLabel.MaximumWidth = preview.Width - 16 - actAsRight;
+				titleLabel.MaximumWidth = preview.Width - 16 - coverRight;
 
-				artistLabel.Left = actAsRight + 8;
+				artistLabel.Left = coverRight + 8;
 				artistLabel.Top = titleLabel.Bottom;
-				artistLabel.MaximumWidth = preview.Width - 16 - actAsRight;
+				artistLabel.MaximumWidth = preview.Width - 16 - coverRight;
 
 				playingProgress.Left = 8;
 				playingProgress.Bottom = preview.Height - 8;
