@@ -268,9 +268,9 @@ namespace Altatia.Frontend
 
 		private bool ValidateName(Playlist playlist, string name)
 		{
-			foreach (Playlist playlist2 in MusicCollection.Playlists)
+			foreach (Playlist other in MusicCollection.Playlists)
 			{
-				if (playlist != playlist2 && playlist2.Name == name)
+				if (playlist != other && other.Name == name)
 				{
 					if (Application.IsAlive)
 					{
