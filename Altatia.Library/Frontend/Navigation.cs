@@ -223,11 +223,11 @@ namespace Altatia.Frontend
 
 		private void UpdatePlaylists()
 		{
-			// Cache editors
-			Dictionary<Playlist, AbstractNavigationButton> editors = new Dictionary<Playlist, AbstractNavigationButton>();
+			// Cache buttons
+			Dictionary<Playlist, AbstractNavigationButton> oldButtons = new Dictionary<Playlist, AbstractNavigationButton>();
 			foreach (KeyValuePair<AbstractNavigationButton, Playlist> pair in playlistButtons)
 			{
-				editors[pair.Value] = pair.Key;
+				oldButtons[pair.Value] = pair.Key;
 			}
 			playlistButtons.Clear();
 
@@ -238,10 +238,10 @@ namespace Altatia.Frontend
 			foreach (Playlist playlist in playlists)
 			{
 				AbstractNavigationButton button;
-				if (editors.TryGetValue(playlist, out button))
+				if (oldButtons.TryGetValue(playlist, out button))
 				{
 					button.Text = playlist.Name;
-					editors.Remove(playlist);
+					oldButtons.Remove(playlist);
 				}
 				else if (string.IsNullOrEmpty(playlist.Name))
 				{
@@ -252,11 +252,11 @@ namespace Altatia.Frontend
 					button = CreateButton(playlist, false);
 				}
 				playlistButtons.Add(button, playlist);
-				editors.Remove(playlist);
+				oldButtons.Remove(playlist);
 			}
 
-			// Remove junk editors
-			foreach (AbstractNavigationButton button in editors.Values)
+			// Remove junk buttons
+			foreach (AbstractNavigationButton button in oldButtons.Values)
 			{
 				button.Dispose();
 			}
