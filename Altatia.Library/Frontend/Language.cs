@@ -174,24 +174,24 @@ namespace Altatia.Frontend
 
 		private static string ResolveGrammaticalNumber(string text, long count)
 		{
-			var range = -1;
+			var start = -1;
 
-			while(range < text.Length - 1 && (range = text.IndexOf('(', range + 1)) >= 0)
+			while(start < text.Length - 1 && (start = text.IndexOf('(', start + 1)) >= 0)
 			{
-				if(range == 0 || text[range - 1] != ' ')
+				if(start == 0 || text[start - 1] != ' ')
 				{
-					var end = text.IndexOf(')', range + 1);
+					var end = text.IndexOf(')', start + 1);
 
 					if(end < 0)
 						throw new FormatException();
 
-					var length = end - range + 1;
-					var suffix = GetSuffix(text.Substring(range + 1, length - 2).Split(','), count).Trim();
+					var length = end - start + 1;
+					var suffix = GetSuffix(text.Substring(start + 1, length - 2).Split(','), count).Trim();
 
 					if("-".Equals(suffix))
 						suffix = String.Empty;
 
-					var prefix = text.Substring(0, range);
+					var prefix = text.Substring(0, start);
 					var postfix = end < text.Length - 1 ? text.Substring(end + 1) : String.Empty;
 					text = prefix + suffix + postfix;
 				}
