@@ -254,7 +254,7 @@ namespace Altatia.Frontend.ErrorReport
             titleLabel.Text = language["UnexpectedError"];
             titleLabel.Bold = true;
             titleLabel.FontSize = Sizes.TitleSize;
-            @System.Drawing.Bitmap errorIcon = toolkit.CreateErrorIcon();
+            System.Drawing.Bitmap errorIcon = toolkit.CreateErrorIcon();
             errorImage = panel.CreateImage();
             errorImage.Source = errorIcon;
             errorImage.Width = errorIcon.Width;
