@@ -9,7 +9,6 @@ using Altatia.GUI;
 using Altatia.Logging;
 using Altatia.Model;
 
-using IWindow = Altatia.GUI.IWindow;
 using Version = Altatia.Commons.Version;
 
 namespace Altatia.Frontend
