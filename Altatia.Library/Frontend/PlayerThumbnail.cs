@@ -45,7 +45,7 @@ namespace Altatia.Frontend
 		{
 			if(preview.Width > 0 && preview.Height > 0)
 			{
-				int actAsRight = 0;
+				int coverRight = 0;
 
 				if(coverImage.IsVisible)
 				{
@@ -56,16 +56,16 @@ namespace Altatia.Frontend
 					coverImage.Width = preview.Width / 4;
 					coverImage.Height = cover == null ? 0 : cover.Height * coverImage.Width / cover.Width;
 
-					actAsRight = coverImage.Right;
+					coverRight = coverImage.Right;
 				}
 
-				titleLabel.Left = actAsRight + 8;
+				titleLabel.Left = coverRight + 8;
 				titleLabel.Top = 8;
-				titleLabel.MaximumWidth = preview.Width - 16 - actAsRight;
+				titleLabel.MaximumWidth = preview.Width - 16 - coverRight;
 
-				artistLabel.Left = actAsRight + 8;
+				artistLabel.Left = coverRight + 8;
 				artistLabel.Top = titleLabel.Bottom;
-				artistLabel.MaximumWidth = preview.Width - 16 - actAsRight;
+				artistLabel.MaximumWidth = preview.Width - 16 - coverRight;
 
 				playingProgress.Left = 8;
 				playingProgress.Bottom = preview.Height - 8;
@@ -155,7 +155,7 @@ namespace Altatia.Frontend
 				if(preview == null)
 				{
 					preview = application.Window.GetOrCreatePreview();
-					preview.BackgroundColor = 0xDFDFDFFF;
+					preview.BackgroundColor = Colors.GrayLight;
 					preview.SizeChanged += Layout;
 
 					backwardsButton = preview.CreatePreviewButton();
@@ -179,17 +179,17 @@ namespace Altatia.Frontend
 
 					titleLabel = preview.CreateLabel();
 					titleLabel.Bold = true;
-					titleLabel.Color = 0x333333FF;
+					titleLabel.Color = Colors.Text;
 
 					artistLabel = preview.CreateLabel();
-					artistLabel.Color = 0x6E6E6EFF;
+					artistLabel.Color = Colors.GrayDark;
 
 					playingProgress = preview.CreateProgressBar();
-					playingProgress.Color = 0x333333FF;
-					playingProgress.Height = 4;
+					playingProgress.Color = Colors.Text;
+					playingProgress.Height = Sizes.ProgressBarHeight;
 
 					durationLabel = preview.CreateLabel();
-					durationLabel.Color = 0x333333FF;
+					durationLabel.Color = Colors.Text;
 				}
 
 				var cover = song.Album?.Cover;
